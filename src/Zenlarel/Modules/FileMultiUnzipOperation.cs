@@ -1,0 +1,66 @@
+using System;
+using System.IO;
+using U3D.Threading.Tasks;
+using Zenlarel.Utilities;
+using System.Collections.Generic;
+
+namespace Zenlarel.Modules
+{
+    /// <summary>
+    /// Unzips several archives and reports their combined progress through the queue.
+    /// </summary>
+    public class FileMultiUnzipOperation : QueueOperation
+    {
+        public struct ZipFileItem
+        {
+            public string fileName;
+            public int fileSize;
+            public string unzippedFolder;
+            public string password;
+            public bool removeAfterUnzip;
+        }
+
+        private List<ZipFileItem> m_FileList = new List<ZipFileItem>();
+        
+        public FileMultiUnzipOperation() : base()
+        {
+
+        }
+
+        public override float Progress
+        {
+            get {
+
+                float _finished = m_OpFinished.Count;
+                foreach(Operation _op in m_OpRunning)
+                {
+                    _finished += _op.Progress;
+                }
+                // Each archive counts as 1. For example, 4 files with one finished and one at 0.5
+                // gives 1.5 / 4 = 0.375.
+                return _finished / m_FileList.Count;
+            }
+        }
+
+        public void AddFile(ZipFileItem fileItem)
+        {
+            m_FileList.Add(fileItem);
+        }
+
+        public void Start()
+        {
+            foreach (ZipFileItem file in m_FileList)
+            {
+                // Missing archives are skipped silently instead of being queued as failures.
+                if (File.Exists(file.fileName))
+                {
+                    FileUnzipOperation op = new FileUnzipOperation(file.fileName, file.unzippedFolder, file.password, file.removeAfterUnzip);
+                    // The queue calls Operation.Start, which FileUnzipOperation hides, so every
+                    // unzip begins here, whatever MaxIntercurrentCount is.
+                    op.Start();
+                    addOperation(op, State.Pending);
+                }
+            }
+        }
+    }
+}
