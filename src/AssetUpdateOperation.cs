@@ -47,11 +47,11 @@ public class AssetUpdateOperation : AssetLoadOperation
 	protected AssetLoadRemoteFileOperation m_LoadRemoteAssetVersionOp;
 	protected AssetLoadFileOperation m_LoadLocalDownloadedAssetVersionOp;
 	protected AssetMultiHttpDownloadOperation m_UpgradeOp;
-	protected FileListUnzipOperation m_FileListUnzipOp;
+	protected FileMultiUnzipOperation m_FileListUnzipOp;
 	protected bool m_IsOverwrite;
 
 	protected List<AssetVersionItem> m_FileListToDownload = new List<AssetVersionItem> ();
-	protected List<FileListUnzipOperation.FileItem> m_FileListToUnzip = new List<FileListUnzipOperation.FileItem> ();
+	protected List<FileMultiUnzipOperation.ZipFileItem> m_FileListToUnzip = new List<FileMultiUnzipOperation.ZipFileItem> ();
 	protected AssetVersionList m_FileListDownloaded;
 	protected AssetVersionList m_FileListRemote;
 
@@ -207,7 +207,7 @@ public class AssetUpdateOperation : AssetLoadOperation
 		else if (m_State == State.Unzip)
 		{
 			// Step 6: check all request during unzipping.
-			float progressForUnzip = ((float)m_FileListUnzipOp.UnzipedSize) / Mathf.Max ((float)m_FileListUnzipOp.TotalFileSize, Mathf.Epsilon);
+			float progressForUnzip = m_FileListUnzipOp.Progress;
 			// Unzip fills the remaining share, so progress runs on from where download stopped.
 			// Example: ratio 0.25 and half unzipped gives 0.75 + 0.25 * 0.5 = 0.875.
 			m_Progress = (1.0f - m_ProgressRatioForUnzip) + m_ProgressRatioForUnzip * progressForUnzip;
@@ -442,11 +442,11 @@ public class AssetUpdateOperation : AssetLoadOperation
 
 				if (fileItem.name.EndsWith(".zip"))
 				{
-					m_FileListToUnzip.Add(new FileListUnzipOperation.FileItem {
+					m_FileListToUnzip.Add(new FileMultiUnzipOperation.ZipFileItem {
 						// make sure to unzip to InstallPath
 						fileName = m_InstallPath + fileItem.name,
 						fileSize = fileItem.size,
-						unzipedFolder = m_InstallPath + fileItem.name.Replace(".zip", string.Empty),
+						unzippedFolder = m_InstallPath + fileItem.name.Replace(".zip", string.Empty),
 						password = string.Empty});
 				}
 			}

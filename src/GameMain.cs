@@ -112,6 +112,7 @@ public class GameMain : MonoBehaviour
         {
             yield return null;
         }
+        yield return StartCoroutine(AppFacade.Instance.AddModule<SettingManager>().Initialize());
 
         GameStateMachine stateMachine = AppFacade.Instance.AddModule<GameStateMachine>();
         stateMachine.StateTransition<GameState_Initializing>();

@@ -32,6 +32,8 @@ public class GameState_Initializing : GameStateBase
 
         AppFacade.Instance.AddModule<StoreKitUtil>();
 
+        AppFacade.Instance.AddModule<ReceptorManager>();
+
         GameStateMachine.Instance.StateTransition<GameState_Upgrading>();
     }
 }

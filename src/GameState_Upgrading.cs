@@ -104,6 +104,7 @@ public class GameState_Upgrading : GameStateBase
 
         // 开始加载相关的lua文件
         LuaManager luaManager = AppFacade.Instance.AddModule<LuaManager>();
+        luaManager.StartCoroutine(luaManager.Initialize());
         while (luaManager.WaitingForInitialize)
         {
             yield return null;

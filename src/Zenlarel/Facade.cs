@@ -22,7 +22,7 @@ namespace Zenlarel
 
         /// <summary>
         /// Repeat calls return the module already registered. Otherwise the module is added as a
-        /// component on m_Root, which must be set.
+        /// component on m_Root, which must be set, registered and initialized.
         /// </summary>
         public T AddModule<T>() where T : Module
         {
@@ -43,6 +43,8 @@ namespace Zenlarel
                 // Indexer assignment, so a later module with the same alias takes the alias over.
                 m_Aliases[module.Alias] = typeName;
             }
+
+            module.Initialize();
 
             return (T)module;
         }

@@ -181,8 +181,8 @@ namespace Zenlarel.Modules
                 }
                 else
                 {
-                    PathUtil.CreateDirectoryIfNotExists(m_TmpFilePath);
-                    PathUtil.CreateDirectoryIfNotExists(m_InstallFilePath);
+                    PathUtil.CheckDirectory(m_TmpFilePath);
+                    PathUtil.CheckDirectory(m_InstallFilePath);
                 }
             }
 

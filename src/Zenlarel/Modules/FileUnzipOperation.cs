@@ -140,7 +140,7 @@ namespace Zenlarel.Modules
                             continue;
                         }
 
-                        PathUtil.CreateDirectoryIfNotExists(outFileName);
+                        PathUtil.CheckDirectory(outFileName);
                         // An existing file of the same name is replaced.
                         if(File.Exists(outFileName))
                         {

@@ -31,6 +31,14 @@ namespace Zenlarel.Modules
 
         public float InitializeProgress { get; set; }
 
+        /// <summary>
+        /// True until Initialize has finished.
+        /// </summary>
+        public bool WaitingForInitialize
+        {
+            get { return InitializeProgress < 1.0f; }
+        }
+
         protected SimpleLuaClient m_LuaClient;
         protected bool m_IsLuaClientInited = false;
         protected HashSet<string> m_LoadedBundles = new HashSet<string>();

@@ -133,6 +133,13 @@ namespace Zenlarel.Modules
             }
         }
 
+        /// <summary>
+        /// Reports a result to the listeners; the registered subclass holds them.
+        /// </summary>
+        public virtual void Notify(string key, DynamicDictionary args)
+        {
+        }
+
         protected void OnRequestCompleted(UnityWebRequest req, int reqId)
         {
             DynamicDictionary rep = new DynamicDictionary();

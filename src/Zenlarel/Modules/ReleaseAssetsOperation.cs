@@ -123,7 +123,7 @@ namespace Zenlarel.Modules
         private void LoadManifest()
         {
             m_State = State.LoadManifest;
-            m_LoadInappManifestOp = FileManager.Instance.LoadFile(m_ManifestFileName,string.Empty,false);
+            m_LoadInappManifestOp = FileHelper.Instance.LoadFile(m_ManifestFileName, string.Empty);
         }
 
         private void DelAssets()

@@ -26,6 +26,14 @@ namespace Zenlarel.Modules
         }
 
         /// <summary>
+        /// True while an upgrade is running.
+        /// </summary>
+        public bool WaitingForInitialize
+        {
+            get { return m_InProgressOperations.Count > 0; }
+        }
+
+        /// <summary>
         /// The cache key is the name exactly as given. "zenlarel" and "zenlarel.db" therefore get
         /// two separate accesses to the same file.
         /// </summary>

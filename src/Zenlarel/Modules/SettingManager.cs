@@ -349,7 +349,7 @@ namespace Zenlarel.Modules
                 }
                 else
                 {
-                    string os = PlatformUtil.GetOS(Application.platform);
+                    string os = GameSettings.GetOS(Application.platform);
 
                     // Android TV builds use their own "AndroidTV" entry, chosen by the tv flag.
                     if (os == "Android" && tv == true)
@@ -460,7 +460,7 @@ namespace Zenlarel.Modules
         {
             get
             {
-                return appContentPath + PlatformUtil.GetOS(Application.platform) + "/";
+                return appContentPath + GameSettings.GetOS(Application.platform) + "/";
             }
         }
 
@@ -485,7 +485,7 @@ namespace Zenlarel.Modules
                     return Application.dataPath.Substring(0, index + 1) + appName.ToLower() + "/";
                 }
 
-                return Application.streamingAssetsPath + "/" + PlatformUtil.GetOS() + "/";
+                return Application.streamingAssetsPath + "/" + GameSettings.GetOS() + "/";
             }
         }
 

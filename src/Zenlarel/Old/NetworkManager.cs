@@ -43,7 +43,7 @@ namespace Zenlarel.Old
 
         PingState m_PingState = PingState.PingOk; // default
 
-        LuaEventEmitter<LuaEventListener> emitter = new LuaEventEmitter<LuaEventListener>();
+        LuaEventEmitter<LuaListenerItem> emitter = new LuaEventEmitter<LuaListenerItem>();
 
         public static NetworkManager Instance
         {
@@ -561,7 +561,7 @@ namespace Zenlarel.Old
             emitter.Clear();
         }
 
-        public void Notify(string key, DynamicDictionary args)
+        public override void Notify(string key, DynamicDictionary args)
         {
             emitter.Notify(key, args);
         }

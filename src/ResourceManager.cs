@@ -1,0 +1,6 @@
+/// <summary>
+/// Resource module; nothing asks it to load anything yet.
+/// </summary>
+public class ResourceManager : Zenlarel.Module
+{
+}

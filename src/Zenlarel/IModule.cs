@@ -1,0 +1,9 @@
+namespace Zenlarel
+{
+    /// <summary>
+    /// Marker of the modules the facade registers.
+    /// </summary>
+    public interface IModule
+    {
+    }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Zip module; nothing calls it beyond registering it.
+/// </summary>
+public class ZipUtil : Zenlarel.Module
+{
+}
