@@ -83,7 +83,7 @@ namespace Zenlarel
 
         public void RemoveSelf()
         {
-            AppFacade.Instance.RemoveModule(nameof(ReceptorManager));
+            AppFacade.Instance.RemoveModule(typeof(ReceptorManager).ToString());
         }
     }
 }
