@@ -130,10 +130,10 @@ namespace Zenlarel.Modules
         // Bundle + lua, async
         public void LoadLuaBundle(string abName, LuaFunction luaFunc)
         {
-            // The set holds lowercased full names ending in ".unity3d". The callback fires here
-            // synchronously, with no argument, only when abName is given in that same form.
-            // Otherwise it fires later with an error string or null.
-            if (m_LoadedBundles.Contains(abName))
+            // The set holds lowercased full names, e.g. "lua/lua_ui.unity3d" for "lua_ui.unity3d".
+            // A loaded bundle calls back at once with no argument; otherwise the callback gets an
+            // error string or null once loaded.
+            if (m_LoadedBundles.Contains(("lua/" + abName).ToLower()))
             {
                 luaFunc.Call();
                 return;
@@ -154,7 +154,7 @@ namespace Zenlarel.Modules
             for (int i = 0; i < abNames.Length; i++)
             {
                 string abName = abNames[i];
-                if (m_LoadedBundles.Contains(abName)) continue;
+                if (m_LoadedBundles.Contains(abName.ToLower())) continue;
                 abNameList.Add(abName);
             }
             if (abNameList.Count > 0)
@@ -231,7 +231,7 @@ namespace Zenlarel.Modules
             var request = new AssetLoadAssetBundlesWithManifestOperation(manifestName, "lua");
             // Bundles already registered are not fetched again, so loading the same manifest twice
             // only brings in new ones.
-            request.willLoad = delegate (string name) { return !m_LoadedBundles.Contains(name); };
+            request.willLoad = delegate (string name) { return !m_LoadedBundles.Contains(name.ToLower()); };
             request.Start();
             m_InProgressOperations.Add(request);
             return request;
