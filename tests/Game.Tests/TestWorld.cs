@@ -62,7 +62,10 @@ namespace Game.Tests
             {
                 string server = Path.Combine(AppContext.BaseDirectory, "Server.dll");
                 m_Server = Process.Start(new ProcessStartInfo("dotnet", "\"" + server + "\" \"" + ServerFolder + "\" " + port) { RedirectStandardOutput = true });
-                Assert.True(WaitFor(() => Listening(port), 20), "the stand-in server did not start");
+                // The server prints its first line once it listens; a connection made before that
+                // can bring it down.
+                Assert.StartsWith("Serving", m_Server.StandardOutput.ReadLine());
+                m_Server.StandardOutput.ReadToEndAsync();
             }
         }
 
@@ -94,22 +97,6 @@ namespace Game.Tests
             var settingManager = AppFacade.Instance.AddModule<Zenlarel.Modules.SettingManager>();
             settingManager.StartCoroutine(settingManager.Initialize());
             Assert.True(WaitFor(() => settingManager.JsonObject != null));
-        }
-
-        private static bool Listening(int port)
-        {
-            try
-            {
-                using (var client = new TcpClient())
-                {
-                    client.Connect(IPAddress.Loopback, port);
-                    return true;
-                }
-            }
-            catch (SocketException)
-            {
-                return false;
-            }
         }
 
         private static int FreePort()
