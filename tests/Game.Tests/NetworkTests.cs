@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Net.Http;
 using LuaInterface;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -78,31 +77,6 @@ namespace Game.Tests
             }
         }
 
-        /// <summary>
-        /// A world whose stand-in server answers. The server dies at its start when TestWorld's
-        /// readiness probe connects while HttpListener.Start is still setting up (a race in the
-        /// framework's listener); then a fresh world is made.
-        /// </summary>
-        static TestWorld ServedWorld()
-        {
-            for (int i = 0; ; i++)
-            {
-                var world = new TestWorld();
-                try
-                {
-                    using (var client = new HttpClient())
-                    {
-                        client.GetAsync(world.Url).Wait();
-                    }
-                    return world;
-                }
-                catch (AggregateException) when (i < 3)
-                {
-                    world.Dispose();
-                }
-            }
-        }
-
         static void SetUrl(string key, string url)
         {
             SettingManager.Instance.JsonObject[key] = url;
@@ -111,7 +85,7 @@ namespace Game.Tests
         [Fact]
         public void RequestsReportWhatTheServerAnswered()
         {
-            using (var world = ServedWorld())
+            using (var world = new TestWorld())
             using (var script = new Script(world))
             {
                 var nm = script.Manager;
@@ -157,7 +131,7 @@ namespace Game.Tests
         [Fact]
         public void RelativePathsJoinTheBaseWithOneSlashAndAbsoluteOnesPassThrough()
         {
-            using (var world = ServedWorld())
+            using (var world = new TestWorld())
             using (var script = new Script(world))
             {
                 script.Listen("owner", NetworkManager.ON_REQUEST_COMPLETED, Zenlarel.Modules.NetworkManager.kOnRequestCompleted);
@@ -183,7 +157,7 @@ namespace Game.Tests
         [Fact]
         public void HeaderTablesSetHeadersAndUseHttpContinueSetsTheFlag()
         {
-            using (var world = ServedWorld())
+            using (var world = new TestWorld())
             using (var script = new Script(world))
             {
                 script.Listen("owner", NetworkManager.ON_REQUEST_COMPLETED, Zenlarel.Modules.NetworkManager.kOnRequestCompleted);
@@ -211,7 +185,7 @@ namespace Game.Tests
         [Fact]
         public void AccountAndSyncCallsPostToApiUrlAndReportTheAnswer()
         {
-            using (var world = ServedWorld())
+            using (var world = new TestWorld())
             using (var script = new Script(world))
             {
                 var nm = script.Manager;
@@ -249,7 +223,7 @@ namespace Game.Tests
         [Fact]
         public void StateCodesTellOfflineTransportErrorAndHttpStatus()
         {
-            using (var world = ServedWorld())
+            using (var world = new TestWorld())
             using (var script = new Script(world))
             {
                 var nm = script.Manager;
@@ -289,7 +263,7 @@ namespace Game.Tests
         [Fact]
         public void CheckVersionReportsTheVersionFileText()
         {
-            using (var world = ServedWorld())
+            using (var world = new TestWorld())
             using (var script = new Script(world))
             {
                 // versionUrl is chosen by GameMain's tv flag; an inactive GameMain never starts.
