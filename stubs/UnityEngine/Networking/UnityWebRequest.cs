@@ -160,7 +160,7 @@ namespace UnityEngine.Networking
                 m_IsNetworkError = true;
                 m_Error = "Request timeout";
             }
-            catch (HttpRequestException ex)
+            catch (Exception ex)
             {
                 m_IsNetworkError = true;
                 m_Error = ex.Message;
