@@ -69,11 +69,11 @@ public class FileHelper : Zenlarel.Module
 
     /// <summary>
     /// Each file downloads from url + name into temporaryPath as "name.tmp", and is then
-    /// installed as installPath + name.
+    /// installed as installPath + name. The first failed file stops the rest and sets Error.
     /// </summary>
     public AssetMultiHttpDownloadOperation MultiDownloadFile(AssetMultiHttpDownloadOperation.FileItem[] fileItems, string temporaryPath, string installPath, string url, bool isOverride)
     {
-        AssetMultiHttpDownloadOperation operation = new AssetMultiHttpDownloadOperation(temporaryPath, ".tmp", installPath, string.Empty, url, isOverride);
+        AssetMultiHttpDownloadOperation operation = new AssetMultiHttpDownloadOperation(temporaryPath, ".tmp", installPath, string.Empty, url, isOverride, true);
         foreach (AssetMultiHttpDownloadOperation.FileItem fileItem in fileItems)
         {
             operation.AddFile(fileItem);
