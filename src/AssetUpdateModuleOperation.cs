@@ -33,7 +33,8 @@ public class AssetUpdateModuleOperation : AssetUpdateOperation
 
         m_State = State.LoadAssetVersion;
 
-        m_LoadLocalAssetVersionOp = FileHelper.Instance.LoadFile(m_AssetVersionFileName, string.Empty);
+        // The list of the last update lies where AfterUnzip moved it, in the resource path.
+        m_LoadLocalAssetVersionOp = FileHelper.Instance.LoadFile(m_AssetVersionFileName, m_ResourcePath);
         m_LoadTemporaryAssetVersionOp = FileHelper.Instance.LoadFile(m_AssetVersionFileName, m_TemporaryPath);
         m_LoadRemoteAssetVersionOp = FileHelper.Instance.LoadRemoteFile(m_DownloadUrl + m_AssetVersionFileName, 6.0f);
     }

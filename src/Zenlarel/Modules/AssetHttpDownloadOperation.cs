@@ -243,7 +243,9 @@ namespace Zenlarel.Modules
                 }
                 catch (WebException ex)
                 {
-                    if (ex.Status == WebExceptionStatus.ConnectFailure)
+                    // This runtime reports a refused connect as UnknownError with the socket's error
+                    // inside.
+                    if (ex.Status == WebExceptionStatus.ConnectFailure || ex.GetBaseException() is System.Net.Sockets.SocketException)
                     {
                         if (tries <= 0)
                         {

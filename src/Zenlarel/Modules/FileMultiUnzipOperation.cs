@@ -55,9 +55,6 @@ namespace Zenlarel.Modules
                 if (File.Exists(file.fileName))
                 {
                     FileUnzipOperation op = new FileUnzipOperation(file.fileName, file.unzippedFolder, file.password, file.removeAfterUnzip);
-                    // The queue calls Operation.Start, which FileUnzipOperation hides, so every
-                    // unzip begins here, whatever MaxIntercurrentCount is.
-                    op.Start();
                     addOperation(op, State.Pending);
                 }
             }

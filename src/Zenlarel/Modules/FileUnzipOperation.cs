@@ -47,7 +47,7 @@ namespace Zenlarel.Modules
             get { return m_Progress; }
         }
 
-        public void Start()
+        public override void Start()
         {
             // A missing archive fails at once and no worker starts.
             if(!File.Exists(m_FileToUnzip))
@@ -117,9 +117,11 @@ namespace Zenlarel.Modules
                 zf = new ICSharpCode.SharpZipLib.Zip.ZipFile(m_FileToUnzip);
                 zis = new ICSharpCode.SharpZipLib.Zip.ZipInputStream(File.OpenRead(m_FileToUnzip));
 
+                // Every entry counts, skipped ones included, so progress reaches 1 after the
+                // last entry. For example, 3 of 10 entries read gives 0.3.
                 int count = 0;
                 ICSharpCode.SharpZipLib.Zip.ZipEntry ent = null;
-                while ((ent = zis.GetNextEntry()) != null)
+                for (; (ent = zis.GetNextEntry()) != null; m_Progress = ++count / (zf.Count * 1.0f))
                 {
                     if (!string.IsNullOrEmpty(ent.Name))
                     {
@@ -149,7 +151,7 @@ namespace Zenlarel.Modules
 
                         using(FileStream fs = File.Create(outFileName))
                         {
-                            long totalSize = ent.CompressedSize;
+                            long totalSize = ent.Size;
                             int size = PACK_SIZE;
                             byte[] buffer = new byte[size];
                             while(true)
@@ -157,7 +159,7 @@ namespace Zenlarel.Modules
                                 size = zis.Read(buffer, 0, buffer.Length);
                                 if(totalSize > 0)
                                 {
-                                    m_Progress = count / (zf.Count * 1.0f) + UnityEngine.Mathf.Clamp01(size / totalSize * 1.0f);
+                                    m_Progress = (count + UnityEngine.Mathf.Clamp01((fs.Length + size) * 1.0f / totalSize)) / zf.Count;
                                 }
 
                                 if (size > 0)
@@ -171,11 +173,6 @@ namespace Zenlarel.Modules
                             }
                         }
                     }
-
-                    // Every entry counts, skipped ones included, so progress reaches 1 after the
-                    // last entry. For example, 3 of 10 entries read gives 0.3.
-                    count++;
-                    m_Progress = count / (zf.Count * 1.0f);
                 }
 
                 // The archive is deleted only when every entry was read without an exception.

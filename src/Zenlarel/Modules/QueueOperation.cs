@@ -82,7 +82,8 @@ namespace Zenlarel.Modules
 
         /// <summary>
         /// Each call updates the running operations, moves finished or failed ones out, then starts
-        /// pending ones up to the limit. Returns false when nothing is left, or after a failure.
+        /// pending ones up to the limit. Returns false when nothing is left, or after a failure,
+        /// which starts nothing more.
         /// </summary>
         public bool QueueLooper()
         {
@@ -116,6 +117,13 @@ namespace Zenlarel.Modules
                 _op = _opNext;
             }
 
+            // 遇到错误，直接返回，不再继续执行
+            if (m_IsStopErrorOperationRunning && m_OpFailed.Count > 0)
+            {
+                m_Error = FindError();
+                return false;
+            }
+
             // 开始等待中的处理
             int _count = m_OpRunning.Count;
             _op = m_OpPending.First;
@@ -134,13 +142,6 @@ namespace Zenlarel.Modules
                 }
 
                 _op = _opNext;
-            }
-
-            // 遇到错误，直接返回，不再继续执行
-            if (m_IsStopErrorOperationRunning && m_OpFailed.Count > 0)
-            {
-                m_Error = FindError();
-                return false;
             }
 
             // 返回有效的状态，表示有任务在跑
