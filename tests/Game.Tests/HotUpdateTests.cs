@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using LuaInterface;
@@ -11,29 +10,6 @@ using Zenlarel;
 
 namespace Game.Tests
 {
-    /// <summary>
-    /// A TestWorld whose server counts as started once it prints its "Serving" line: a connect
-    /// probe that meets HttpListener while it opens the port ends the server.
-    /// </summary>
-    class ServedWorld : TestWorld, IDisposable
-    {
-        private Process m_Server;
-
-        public ServedWorld() : base(false)
-        {
-            string server = Path.Combine(AppContext.BaseDirectory, "Server.dll");
-            m_Server = Process.Start(new ProcessStartInfo("dotnet", "\"" + server + "\" \"" + ServerFolder + "\" " + new Uri(Url).Port) { RedirectStandardOutput = true });
-            Assert.StartsWith("Serving", m_Server.StandardOutput.ReadLine());
-        }
-
-        public new void Dispose()
-        {
-            m_Server.Kill();
-            m_Server.WaitForExit();
-            base.Dispose();
-        }
-    }
-
     public class HotUpdateTests
     {
         /// <summary>
@@ -53,9 +29,9 @@ namespace Game.Tests
             world.Serve("1.0.0/mainVersions.json", JsonConvert.SerializeObject(new { version, items }));
         }
 
-        static ServedWorld NewWorld()
+        static TestWorld NewWorld()
         {
-            var world = new ServedWorld();
+            var world = new TestWorld();
             world.AddSettings();
             AppFacade.Instance.AddModule<FileHelper>();
             AppFacade.Instance.AddModule<Zenlarel.Old.NetworkManager>();
@@ -212,7 +188,7 @@ namespace Game.Tests
         [Fact]
         public void UpgradingEmptiesTheMainPathForANewAppVersionAndUpdatesTheStartScene()
         {
-            using (var world = new ServedWorld())
+            using (var world = new TestWorld())
             {
                 IOSToUnity.InitParams = "{\"StartSceneName\":\"Level1\"}";
                 try

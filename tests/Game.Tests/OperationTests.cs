@@ -21,9 +21,9 @@ namespace Game.Tests
             Assert.True(TestWorld.WaitFor(() => !update()));
         }
 
-        static ServedWorld NewWorld()
+        static TestWorld NewWorld()
         {
-            var world = new ServedWorld();
+            var world = new TestWorld();
             world.AddSettings();
             AppFacade.Instance.AddModule<FileHelper>();
             AppFacade.Instance.AddModule<Zenlarel.Old.NetworkManager>();
