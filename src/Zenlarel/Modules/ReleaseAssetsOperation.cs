@@ -108,7 +108,7 @@ namespace Zenlarel.Modules
             else if(m_State == State.DelDB)
             {
                 DelDB();
-                m_Progress = m_Progress * 0.9f;
+                m_Progress = 0.9f;
             }
             else if (m_State == State.DelManifest)
             {
@@ -244,7 +244,7 @@ namespace Zenlarel.Modules
                         }
                     }
                 }
-                NowDelNum = j;
+                NowDelNum = j + 1;
             }
 
             //裁剪视频
