@@ -85,10 +85,14 @@ public class GameState_Upgrading : GameStateBase
         AppFacade.Instance.AddModule<ResourceManager>();
 
         // 开始连接数据库，数据库情况->sqliteManage
-        SQLiteManager.Instance.Upgrade();
+        DatabaseUpgradeOperation databaseUpgradeOp = SQLiteManager.Instance.Upgrade();
         while (SQLiteManager.Instance.WaitingForInitialize)
         {
             yield return null;
+        }
+        if (!string.IsNullOrEmpty(databaseUpgradeOp.Error))
+        {
+            Debug.LogError("[GameState_Upgrading] LoadProcess: " + databaseUpgradeOp.Error);
         }
 
         // 开启进度条 100%
