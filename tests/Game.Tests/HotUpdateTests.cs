@@ -29,15 +29,6 @@ namespace Game.Tests
             world.Serve("1.0.0/mainVersions.json", JsonConvert.SerializeObject(new { version, items }));
         }
 
-        static TestWorld NewWorld()
-        {
-            var world = new TestWorld();
-            world.AddSettings();
-            AppFacade.Instance.AddModule<FileHelper>();
-            AppFacade.Instance.AddModule<Zenlarel.Old.NetworkManager>();
-            return world;
-        }
-
         static AssetUpdateOperation RunUpdate(TestWorld world, List<float> progress = null)
         {
             AssetUpdateOperation op = FileHelper.Instance.UpdateAsset("appVersion.json", "mainVersions.json", world.Url + "1.0.0/");
@@ -59,7 +50,7 @@ namespace Game.Tests
         [Fact]
         public void UpdateAssetDownloadsUnzipsAndMovesIntoTheMainResourcePath()
         {
-            using (var world = NewWorld())
+            using (var world = TestWorld.WithFileModules())
             {
                 ServeRelease(world, "1.0.1", new Dictionary<string, string> { { "lua/a.lua", "h1" }, { "b.txt", "h1" } });
                 string zip = world.ServerFolder + "/1.0.0/pack.zip";
@@ -93,7 +84,7 @@ namespace Game.Tests
         [Fact]
         public void ANewerReleaseFetchesOnlyChangedHashesAndMergesTheDownloadedList()
         {
-            using (var world = NewWorld())
+            using (var world = TestWorld.WithFileModules())
             {
                 ServeRelease(world, "1.0.1", new Dictionary<string, string> { { "a.txt", "h1" }, { "b.txt", "h1" } });
                 RunUpdate(world);
@@ -122,7 +113,7 @@ namespace Game.Tests
         [Fact]
         public void ATemporaryAppVersionOfTheSameReleaseResumesAndAnotherOverwrites()
         {
-            using (var world = NewWorld())
+            using (var world = TestWorld.WithFileModules())
             {
                 ServeRelease(world, "1.0.1", new Dictionary<string, string> { { "a.txt", "h1" } });
                 string temporary = world.DataPath + "tmp/";
@@ -149,7 +140,7 @@ namespace Game.Tests
         [InlineData("/tmp/x")]
         public void ANameLeavingTheFoldersIsInvalidAndNothingIsDownloaded(string name)
         {
-            using (var world = NewWorld())
+            using (var world = TestWorld.WithFileModules())
             {
                 ServeRelease(world, "1.0.1", new Dictionary<string, string> { { "a.txt", "h1" } });
                 world.Serve("1.0.0/mainVersions.json", "{\"version\":\"1.0.1\",\"items\":[{\"name\":\"a.txt\",\"hash\":\"h1\",\"size\":8},{\"name\":\"" + name + "\",\"hash\":\"e\",\"size\":4}]}");
@@ -167,7 +158,7 @@ namespace Game.Tests
         [Fact]
         public void AMissingVersionFileIsNotFoundAndAFailedDownloadFailsWithoutRecordingIt()
         {
-            using (var world = NewWorld())
+            using (var world = TestWorld.WithFileModules())
             {
                 Assert.Equal(AssetUpdateOperation.NotFound, RunUpdate(world).Error);
 

@@ -21,15 +21,6 @@ namespace Game.Tests
             Assert.True(TestWorld.WaitFor(() => !update()));
         }
 
-        static TestWorld NewWorld()
-        {
-            var world = new TestWorld();
-            world.AddSettings();
-            AppFacade.Instance.AddModule<FileHelper>();
-            AppFacade.Instance.AddModule<Zenlarel.Old.NetworkManager>();
-            return world;
-        }
-
         static void WriteZip(string path, Dictionary<string, string> entries)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(path));
@@ -80,7 +71,7 @@ namespace Game.Tests
         [Fact]
         public void AModuleUpdateMovesItsFilesAndListAndSkipsAVersionNotNewer()
         {
-            using (var world = NewWorld())
+            using (var world = TestWorld.WithFileModules())
             {
                 ServeModule(world, "1.0.1", "h1");
 
@@ -105,7 +96,7 @@ namespace Game.Tests
         [Fact]
         public void AModuleUpdateOverwritesThePartialFilesOfAnotherTemporaryListVersion()
         {
-            using (var world = NewWorld())
+            using (var world = TestWorld.WithFileModules())
             {
                 ServeModule(world, "1.0.2", "h1");
                 string temporary = SettingManager.Instance.tmpPath;
@@ -121,7 +112,7 @@ namespace Game.Tests
         [Fact]
         public void AModuleUpdateEndsNotFoundInvalidStopOrFailForANameLeavingItsFolders()
         {
-            using (var world = NewWorld())
+            using (var world = TestWorld.WithFileModules())
             {
                 Assert.Equal(AssetUpdateOperation.NotFound, UpdateModule(world).Error);
 
@@ -149,7 +140,7 @@ namespace Game.Tests
         [Fact]
         public void AnHttpDownloadResumesItsTemporaryFileAndAnInstalledFileIsNotFetched()
         {
-            using (var world = NewWorld())
+            using (var world = TestWorld.WithFileModules())
             {
                 world.Serve("d.txt", "0123456789");
                 string temporary = world.DataPath + "tmp/d.txt.tmp";
@@ -179,7 +170,7 @@ namespace Game.Tests
         [Fact]
         public void AnHttpDownloadStopsOnRequestFailsOn404AndRetriesConnectFailures()
         {
-            using (var world = NewWorld())
+            using (var world = TestWorld.WithFileModules())
             {
                 world.Serve("d.txt", "0123456789");
                 var op = new HttpDownload(world.Url + "d.txt", world.DataPath + "tmp/d.tmp", world.DataPath + "install/d");
@@ -217,7 +208,7 @@ namespace Game.Tests
         [Fact]
         public void AFileDownloadNamesItsFilesWithTheHashAndTakesVideosFromTheVideoUrl()
         {
-            using (var world = NewWorld())
+            using (var world = TestWorld.WithFileModules())
             {
                 world.Serve("1.0.0/a.txt", "resource");
                 world.Serve("video/v.mp4", "video");
@@ -351,7 +342,7 @@ namespace Game.Tests
         [Fact]
         public void AFileLoadsFromItsFolderOrItsSearchPathsOrTheAppContentPath()
         {
-            using (var world = NewWorld())
+            using (var world = TestWorld.WithFileModules())
             {
                 string main = SettingManager.Instance.mainResourcePath;
                 string content = SettingManager.Instance.osAppContentPath;

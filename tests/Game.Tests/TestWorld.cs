@@ -99,6 +99,18 @@ namespace Game.Tests
             Assert.True(WaitFor(() => settingManager.JsonObject != null));
         }
 
+        /// <summary>
+        /// A world with the modules the file operations use, registered as the start does.
+        /// </summary>
+        public static TestWorld WithFileModules()
+        {
+            var world = new TestWorld();
+            world.AddSettings();
+            AppFacade.Instance.AddModule<FileHelper>();
+            AppFacade.Instance.AddModule<Zenlarel.Old.NetworkManager>();
+            return world;
+        }
+
         private static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
