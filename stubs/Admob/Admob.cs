@@ -1,5 +1,5 @@
 // Stand-in for the admob ad plugin (namespace admob): an ad service that never shows anything.
-// It records the calls made to it (Calls); the On*Event methods are where the service's
+// It records the calls made to it (Calls); OnInterstitialEvent is where the service's
 // callbacks come in, so a test can raise them, e.g. an interstitial that finished loading.
 using System.Collections.Generic;
 
@@ -90,24 +90,9 @@ namespace admob
             Record("showInterstitial");
         }
 
-        public void OnBannerEvent(string eventName, string msg)
-        {
-            bannerEventHandler?.Invoke(eventName, msg);
-        }
-
         public void OnInterstitialEvent(string eventName, string msg)
         {
             interstitialEventHandler?.Invoke(eventName, msg);
-        }
-
-        public void OnRewardedVideoEvent(string eventName, string msg)
-        {
-            rewardedVideoEventHandler?.Invoke(eventName, msg);
-        }
-
-        public void OnNativeBannerEvent(string eventName, string msg)
-        {
-            nativeBannerEventHandler?.Invoke(eventName, msg);
         }
 
         private void Record(string method, params object[] args)

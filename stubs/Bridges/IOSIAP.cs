@@ -1,5 +1,5 @@
-// Stand-in for the native in-app purchase bridge IOSIAP. There is no store: it only records
-// that it was initialized; nothing is ever bought, so the game stays unpaid.
+// Stand-in for the native in-app purchase bridge IOSIAP. There is no store: Init sets up
+// nothing; nothing is ever bought, so the game stays unpaid.
 public class IOSIAP
 {
     private static IOSIAP m_Instance;
@@ -9,10 +9,7 @@ public class IOSIAP
         return m_Instance ?? (m_Instance = new IOSIAP());
     }
 
-    public bool Initialized { get; private set; }
-
     public void Init()
     {
-        Initialized = true;
     }
 }

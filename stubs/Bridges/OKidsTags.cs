@@ -1,10 +1,7 @@
-// Stand-in for the OKidsTags analytics tag SDK: records that it was initialized; sends nothing.
+// Stand-in for the OKidsTags analytics tag SDK: Init sets up nothing; nothing is sent.
 public static class OKidsTags
 {
-    public static bool Initialized { get; private set; }
-
     public static void Init()
     {
-        Initialized = true;
     }
 }

@@ -1,18 +1,18 @@
-// Stand-in for the Bugly crash-report SDK (BuglyAgent): keeps its settings and, once enabled,
+// Stand-in for the Bugly crash-report SDK (BuglyAgent): keeps its app id and, once enabled,
 // logs unhandled exceptions locally instead of reporting them over the network.
 using System;
 
 public static class BuglyAgent
 {
-    public static bool DebugMode { get; private set; }
-
     public static string AppId { get; private set; }
 
     public static bool ExceptionHandlerEnabled { get; private set; }
 
+    /// <summary>
+    /// Nothing is reported, so there is no debug output to switch.
+    /// </summary>
     public static void ConfigDebugMode(bool enable)
     {
-        DebugMode = enable;
     }
 
     public static void InitWithAppId(string appId)

@@ -164,9 +164,9 @@ namespace LuaInterface
             return m_L.GarbageCollector(LuaGC.Count, 0);
         }
 
-        public void DoString(string chunk, string chunkName = "LuaState.DoString")
+        public void DoString(string chunk)
         {
-            Check(m_L.LoadString(chunk, chunkName));
+            Check(m_L.LoadString(chunk, "LuaState.DoString"));
             PCall(0, 0);
         }
 

@@ -15,21 +15,6 @@ namespace LuaInterface
         }
 
         /// <summary>
-        /// t[key], metamethods included; null for nil.
-        /// </summary>
-        public object this[string key]
-        {
-            get
-            {
-                Lua l = PushSelf();
-                l.GetField(-1, key);
-                object value = m_State.ToObject(l, -1);
-                l.Pop(2);
-                return value;
-            }
-        }
-
-        /// <summary>
         /// A snapshot of every key/value pair, taken now.
         /// </summary>
         public LuaDictTable ToDictTable()
@@ -57,11 +42,6 @@ namespace LuaInterface
         internal LuaDictTable(List<DictionaryEntry> entries)
         {
             m_Entries = entries;
-        }
-
-        public int Count
-        {
-            get { return m_Entries.Count; }
         }
 
         public IEnumerator<DictionaryEntry> GetEnumerator()

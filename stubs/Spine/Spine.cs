@@ -29,14 +29,14 @@ namespace Spine
         public event TrackEntryDelegate Complete;
 
         /// <summary>
-        /// Replaces what plays on the track. Complete is raised after duration seconds (every
-        /// duration seconds when looping).
+        /// Replaces what plays on the track. Every animation lasts a second: Complete is raised
+        /// after it (every second when looping).
         /// </summary>
-        public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop, float duration = 1f)
+        public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
         {
             TrackEntry entry = new TrackEntry();
             entry.trackIndex = trackIndex;
-            entry.animation = new Animation { name = animationName, duration = duration };
+            entry.animation = new Animation { name = animationName, duration = 1f };
             entry.loop = loop;
             m_Tracks[trackIndex] = entry;
             return entry;

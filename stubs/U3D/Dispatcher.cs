@@ -2,21 +2,18 @@
 // thread may fill and that the engine loop (Engine.Step) runs on the main thread.
 using System;
 using System.Collections.Concurrent;
-using System.Threading;
 
 namespace U3D.Threading
 {
     public static class Dispatcher
     {
         private static ConcurrentQueue<Action> m_Queue = new ConcurrentQueue<Action>();
-        private static int m_MainThreadId;
 
         /// <summary>
-        /// Called on the main thread, which it records.
+        /// Nothing to set up: the engine loop pumps the queue on the main thread.
         /// </summary>
         public static void Initialize()
         {
-            m_MainThreadId = Thread.CurrentThread.ManagedThreadId;
         }
 
         internal static void InvokeAsync(Action action)

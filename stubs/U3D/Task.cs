@@ -25,11 +25,6 @@ namespace U3D.Threading.Tasks
             get { return m_DefaultThreadPool; }
         }
 
-        public bool IsCompleted
-        {
-            get { return m_IsCompleted; }
-        }
-
         public static Task Run(Action action)
         {
             Task task = new Task(action);

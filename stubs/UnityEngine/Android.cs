@@ -11,12 +11,12 @@ namespace UnityEngine
             throw new NotSupportedException("No Java VM: GetStatic " + fieldName);
         }
 
-        public void Call(string methodName, params object[] args)
+        public void Call(string methodName)
         {
             throw new NotSupportedException("No Java VM: Call " + methodName);
         }
 
-        public T Call<T>(string methodName, params object[] args)
+        public T Call<T>(string methodName)
         {
             throw new NotSupportedException("No Java VM: Call " + methodName);
         }

@@ -41,11 +41,6 @@ namespace UnityEngine
             }
         }
 
-        public string[] GetAllAssetNames()
-        {
-            return m_Assets.Keys.ToArray();
-        }
-
         /// <summary>
         /// Finds an asset case-insensitively by its entry name, with or without folders and with
         /// or without the last extension. Example: entry "lua/main.lua.bytes" is found as

@@ -1,5 +1,4 @@
-// Stand-in for Unity's asset types: Texture, Texture2D, RenderTexture, AnimationClip,
-// AnimationCurve and Material. Nothing is rendered; a Material keeps the floats set on it.
+// Stand-in for Unity's asset types: Texture, RenderTexture and Material. Nothing is rendered; a Material keeps the floats set on it.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -11,10 +10,6 @@ namespace UnityEngine
         public int height { get; protected set; }
     }
 
-    public class Texture2D : Texture
-    {
-    }
-
     public class RenderTexture : Texture
     {
         public RenderTexture(int width, int height, int depth)
@@ -22,21 +17,6 @@ namespace UnityEngine
             this.width = width;
             this.height = height;
         }
-
-        /// <summary>
-        /// There is no GPU memory to give back.
-        /// </summary>
-        public void Release()
-        {
-        }
-    }
-
-    public class AnimationClip : Object
-    {
-    }
-
-    public class AnimationCurve
-    {
     }
 
     public class Material : Object

@@ -4,8 +4,6 @@ namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        private float m_Aspect = 16f / 9f;
-
         public static Camera main
         {
             get
@@ -16,12 +14,11 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Width over height of the target texture when there is one; 16:9 otherwise unless set.
+        /// Width over height of the target texture when there is one; 16:9 otherwise.
         /// </summary>
         public float aspect
         {
-            get { return targetTexture != null ? (float)targetTexture.width / targetTexture.height : m_Aspect; }
-            set { m_Aspect = value; }
+            get { return targetTexture != null ? (float)targetTexture.width / targetTexture.height : 16f / 9f; }
         }
 
         public RenderTexture targetTexture { get; set; }

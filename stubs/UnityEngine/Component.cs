@@ -81,14 +81,6 @@ namespace UnityEngine
             return coroutine;
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null && routine.m_Owner == this)
-            {
-                routine.Finish();
-            }
-        }
-
         public void StopAllCoroutines()
         {
             foreach (Coroutine coroutine in m_Coroutines.ToArray())

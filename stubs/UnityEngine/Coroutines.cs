@@ -1,5 +1,5 @@
-// Stand-in for Unity's yield instructions: YieldInstruction, WaitForSeconds, Coroutine,
-// CustomYieldInstruction and AsyncOperation. Engine.Step interprets them.
+// Stand-in for Unity's yield instructions: YieldInstruction, WaitForSeconds, Coroutine and
+// AsyncOperation. Engine.Step interprets them.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -46,46 +46,17 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Keeps a coroutine waiting while keepWaiting is true.
-    /// </summary>
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-
-        public object Current
-        {
-            get { return null; }
-        }
-
-        public bool MoveNext()
-        {
-            return keepWaiting;
-        }
-
-        public void Reset()
-        {
-        }
-    }
-
-    /// <summary>
-    /// An engine job in progress; its owner sets isDone and progress, from any thread. Yielding
+    /// An engine job in progress; its owner sets isDone, from any thread. Yielding
     /// it waits until isDone.
     /// </summary>
     public class AsyncOperation : YieldInstruction, IEnumerator
     {
         private volatile bool m_IsDone;
-        private volatile float m_Progress;
 
         public bool isDone
         {
             get { return m_IsDone; }
             internal set { m_IsDone = value; }
-        }
-
-        public float progress
-        {
-            get { return m_Progress; }
-            internal set { m_Progress = value; }
         }
 
         public object Current

@@ -1,5 +1,5 @@
 // Stand-in for Unity's device settings: GL, Screen, SleepTimeout and SystemInfo. There is no
-// screen or framebuffer; values set here are only kept.
+// screen or framebuffer.
 using System;
 
 namespace UnityEngine
@@ -15,21 +15,26 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// The size the host gives the (invisible) screen; 1920x1080 unless set.
+    /// The size of the (invisible) screen: 1920x1080.
     /// </summary>
     public static class Screen
     {
-        public static int width { get; set; } = 1920;
+        public static int width { get; } = 1920;
 
-        public static int height { get; set; } = 1080;
+        public static int height { get; } = 1080;
 
-        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+        /// <summary>
+        /// There is no display to keep awake, so the value is dropped.
+        /// </summary>
+        public static int sleepTimeout
+        {
+            set { }
+        }
     }
 
     public static class SleepTimeout
     {
         public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
     }
 
     public static class SystemInfo

@@ -11,7 +11,6 @@ namespace UnityEngine
     /// </summary>
     public enum KeyCode
     {
-        None = 0,
         Return = 13,
         Escape = 27,
         KeypadEnter = 271,

@@ -74,11 +74,11 @@ namespace UnityEngine
 
     public static class Random
     {
-        private static System.Random m_Random = new System.Random();
-
+        /// <summary>
+        /// Nothing here draws random numbers, so there is no generator to seed.
+        /// </summary>
         public static void InitState(int seed)
         {
-            m_Random = new System.Random(seed);
         }
     }
 }

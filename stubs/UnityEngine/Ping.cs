@@ -8,7 +8,6 @@ namespace UnityEngine
     public sealed class Ping
     {
         private volatile bool m_IsDone;
-        private volatile int m_Time = -1;
 
         public Ping(string address)
         {
@@ -20,14 +19,6 @@ namespace UnityEngine
             get { return m_IsDone; }
         }
 
-        /// <summary>
-        /// Round trip in milliseconds; -1 until a reply arrives.
-        /// </summary>
-        public int time
-        {
-            get { return m_Time; }
-        }
-
         private void Send(string address)
         {
             try
@@ -37,7 +28,6 @@ namespace UnityEngine
                     PingReply reply = ping.Send(address, 5000);
                     if (reply.Status == IPStatus.Success)
                     {
-                        m_Time = (int)reply.RoundtripTime;
                         m_IsDone = true;
                     }
                 }

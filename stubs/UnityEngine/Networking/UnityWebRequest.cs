@@ -166,7 +166,6 @@ namespace UnityEngine.Networking
                 m_Error = ex.Message;
             }
             m_IsDone = true;
-            m_Operation.progress = 1.0f;
             m_Operation.isDone = true;
         }
     }

@@ -13,7 +13,6 @@ namespace UnityEngine.UI
         public Material material
         {
             get { return m_Material ?? (m_Material = new Material()); }
-            set { m_Material = value; }
         }
     }
 
