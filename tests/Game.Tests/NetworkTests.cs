@@ -117,7 +117,7 @@ namespace Game.Tests
                 // The inherited calls: apiUrl, kOnRequestCompleted, through the same listeners.
                 nm.Put("/put", "put-body", none, 5);
                 echo = script.Echo();
-                Assert.Equal("/api/put", (string)echo["path"]);
+                Assert.Equal("/put", (string)echo["path"]);
                 Assert.Equal("put-body", (string)echo["body"]);
                 Assert.Equal(Zenlarel.Modules.NetworkManager.kOnRequestCompleted, script.Results[4].key);
 
@@ -194,7 +194,7 @@ namespace Game.Tests
 
                 nm.SendSms("138");
                 JObject echo = script.Echo("data");
-                Assert.Equal("/api/sms", (string)echo["path"]);
+                Assert.Equal("/sms", (string)echo["path"]);
                 Assert.Equal("mobile=138", (string)echo["body"]);
                 Assert.Equal(0, script.Results[0].args["state"]);
 
@@ -204,17 +204,17 @@ namespace Game.Tests
                 var info = new DynamicDictionary();
                 info.set("nickname", "bo");
                 nm.SubmitUserInfo(info);
-                Assert.Equal("/api/weChat", (string)script.Echo("data")["path"]);
+                Assert.Equal("/weChat", (string)script.Echo("data")["path"]);
 
                 nm.Sync(7, "Users", 100, "[1]");
                 echo = script.Echo("data");
-                Assert.Equal("/api/sync/users", (string)echo["path"]);
+                Assert.Equal("/sync/users", (string)echo["path"]);
                 Assert.Equal("account_id=7&last_updated_at=100&data=%5B1%5D", (string)echo["body"]);
                 Assert.Equal(NetworkManager.ON_SYNC, script.Results[3].key);
                 Assert.Equal("Users", script.Results[3].args["table_name"]);
 
                 nm.Sync_v1(7, "x", 9);
-                Assert.Equal("/api/api/v1/update/7", (string)script.Echo("data")["path"]);
+                Assert.Equal("/api/v1/update/7", (string)script.Echo("data")["path"]);
                 Assert.Equal(NetworkManager.kOnSync, script.Results[4].key);
                 Assert.Equal(9, script.Results[4].args["requestId"]);
             }
@@ -248,13 +248,13 @@ namespace Game.Tests
                 Assert.True(nm.IsNetworkReachable());
 
                 // The stand-in server answers a host name it does not serve with 404.
-                SetUrl("apiUrl", world.Url.Replace("127.0.0.1", "localhost") + "api");
+                SetUrl("apiUrl", world.Url.Replace("127.0.0.1", "localhost").TrimEnd('/'));
                 nm.SendSms("1");
                 DynamicDictionary got = script.Wait(7);
                 Assert.Equal(NetworkManager.ERROR_HTTP_STATUS, got["state"]);
                 Assert.Equal("invalid response code 404", got["error"]);
                 // Nothing listens on port 1.
-                SetUrl("apiUrl", "http://127.0.0.1:1/api");
+                SetUrl("apiUrl", "http://127.0.0.1:1");
                 nm.Sync_v1(1, "", 6);
                 Assert.Equal(NetworkManager.ERROR_REQUEST, script.Wait(8)["state"]);
             }

@@ -56,7 +56,7 @@ namespace Game.Tests
             Directory.CreateDirectory(Application.streamingAssetsPath + "/Configs");
             File.Copy(configs + "/database.json", Application.streamingAssetsPath + "/Configs/database.json");
             string config = File.ReadAllText(configs + "/config.json");
-            File.WriteAllText(Application.streamingAssetsPath + "/Configs/config.json", Regex.Replace(config, "http://127.0.0.1:\\d+/", Url));
+            File.WriteAllText(Application.streamingAssetsPath + "/Configs/config.json", Regex.Replace(config, "http://127.0.0.1:\\d+", Url.TrimEnd('/')));
 
             if (startServer)
             {
