@@ -230,9 +230,8 @@ public class AssetUpdateOperation : AssetLoadOperation
 			// Step 7: move downloaded files from installation path to resource path.
 			try
 			{
-				// Zip entries are moved as their unpacked folder and the archive is then deleted;
-				// other files move one by one. Only files at the top level of each folder are
-				// moved.
+				// Zip entries are moved as their unpacked folder, subfolders included, and the
+				// archive is then deleted; other files move one by one.
 				for (int i = 0; i < m_FileListToDownload.Count; ++i)
 				{
 					AssetVersionItem item = m_FileListToDownload[i];
@@ -598,9 +597,13 @@ public class AssetUpdateOperation : AssetLoadOperation
 		FileInfo[] fileInfos = di.GetFiles();
 		foreach (FileInfo f in fileInfos)
 		{
-			// Each file is copied with overwrite and then deleted; subfolders are left in place.
+			// Each file is copied with overwrite and then deleted; subfolders move the same way.
 			f.CopyTo(Path.Combine(dstPath, f.Name), true);
 			f.Delete();
+		}
+		foreach (DirectoryInfo d in di.GetDirectories())
+		{
+			MoveDirectory(d.Name, srcPath, dstPath);
 		}
 	}
 

@@ -60,6 +60,10 @@ namespace Game.Tests
                     {
                         writer.Write("in the zip");
                     }
+                    using (var writer = new StreamWriter(archive.CreateEntry("sub/deep.txt").Open()))
+                    {
+                        writer.Write("in a subfolder");
+                    }
                 }
                 var list = JsonConvert.DeserializeObject<AssetVersionList>(File.ReadAllText(world.ServerFolder + "/1.0.0/mainVersions.json"));
                 list.items.Add(new AssetVersionItem { name = "pack.zip", hash = "z1", size = (int)new FileInfo(zip).Length });
@@ -72,6 +76,7 @@ namespace Game.Tests
                 Assert.Equal("lua/a.lua h1", File.ReadAllText(InMain(world, "lua/a.lua")));
                 Assert.Equal("b.txt h1", File.ReadAllText(InMain(world, "b.txt")));
                 Assert.Equal("in the zip", File.ReadAllText(InMain(world, "pack/c.txt")));
+                Assert.Equal("in a subfolder", File.ReadAllText(InMain(world, "pack/sub/deep.txt")));
                 Assert.False(File.Exists(InMain(world, "pack.zip")));
                 Assert.Equal("1.0.1", File.ReadAllText(InMain(world, "appVersion.json")));
                 Assert.True(File.Exists(InMain(world, "mainVersions.json")));
