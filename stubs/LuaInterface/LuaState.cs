@@ -4,9 +4,12 @@
 // Values pushed to Lua: null -> nil, string, bool, integers, floats, LuaFunction/LuaTable (their own
 // value), any other object -> a userdata handle. The same object always comes back as the same handle,
 // and a handle read back in C# is the same object. A handle holding a delegate can be called from Lua.
+// A handle reads from Lua: a dictionary by string key, a list by 1-based index (# its length), any
+// other object its public fields and properties by name; what it lacks reads as nil. Nothing is written.
 // Values read from Lua: nil -> null, bool, number -> double, string, table -> LuaTable, function ->
 // LuaFunction, handle -> its object, anything else -> null.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Text;
@@ -48,6 +51,8 @@ namespace LuaInterface
         private KeraLua.LuaFunction m_Log;
         private KeraLua.LuaFunction m_Read;
         private KeraLua.LuaFunction m_Invoke;
+        private KeraLua.LuaFunction m_Index;
+        private KeraLua.LuaFunction m_Length;
         private KeraLua.LuaFunction m_Gc;
         private KeraLua.LuaFunction m_ToString;
 
@@ -95,6 +100,8 @@ namespace LuaInterface
         protected void InitObjectHandles()
         {
             m_Invoke = Invoke;
+            m_Index = Index;
+            m_Length = Length;
             m_Gc = CollectHandle;
             m_ToString = HandleToString;
             m_L.NewMetaTable(HandleMeta);
@@ -102,14 +109,17 @@ namespace LuaInterface
             m_L.SetField(-2, "__gc");
             m_L.PushCFunction(m_ToString);
             m_L.SetField(-2, "__tostring");
-            RunPrelude(@"
-                local invoke = ...
-                return function(...)
-                    local ok, r = invoke(...)
-                    if not ok then error(r, 2) end
-                    return r
-                end", 1, m_Invoke);
-            m_L.SetField(-2, "__call");
+            foreach (var (name, function) in new[] { ("__call", m_Invoke), ("__index", m_Index), ("__len", m_Length) })
+            {
+                RunPrelude(@"
+                    local f = ...
+                    return function(...)
+                        local ok, r = f(...)
+                        if not ok then error(r, 2) end
+                        return r
+                    end", 1, function);
+                m_L.SetField(-2, name);
+            }
             m_L.Pop(1);
             m_L.NewTable();
             m_L.NewTable();
@@ -377,11 +387,28 @@ namespace LuaInterface
             return 1;
         }
 
-        // Called as __call(handle, args...); returns ok, result-or-message.
-        private int Invoke(IntPtr p)
+        // The metamethods below return ok, result-or-message; their Lua wrappers raise the message.
+        private int Guarded(IntPtr p, Func<Lua, object> body)
         {
             Lua l = Lua.FromIntPtr(p);
             try
+            {
+                object result = body(l);
+                l.PushBoolean(true);
+                Push(l, result);
+            }
+            catch (Exception e)
+            {
+                l.PushBoolean(false);
+                l.PushString((e.InnerException ?? e).Message);
+            }
+            return 2;
+        }
+
+        // Called as __call(handle, args...).
+        private int Invoke(IntPtr p)
+        {
+            return Guarded(p, l =>
             {
                 Delegate d = ToObject(l, 1) as Delegate;
                 if (d == null)
@@ -396,16 +423,44 @@ namespace LuaInterface
                     Type type = parameters[i].ParameterType;
                     args[i] = arg == null || type.IsInstanceOfType(arg) ? arg : Convert.ChangeType(arg, type);
                 }
-                object result = d.DynamicInvoke(args);
-                l.PushBoolean(true);
-                Push(l, result);
-            }
-            catch (Exception e)
+                return d.DynamicInvoke(args);
+            });
+        }
+
+        // Called as __index(handle, key).
+        private int Index(IntPtr p)
+        {
+            return Guarded(p, l =>
             {
-                l.PushBoolean(false);
-                l.PushString((e.InnerException ?? e).Message);
-            }
-            return 2;
+                object target = ToObject(l, 1);
+                object key = ToObject(l, 2);
+                if (target is IDictionary dictionary)
+                {
+                    return key is string && dictionary.Contains(key) ? dictionary[key] : null;
+                }
+                if (target is IList list)
+                {
+                    return key is double n && n == Math.Floor(n) && n >= 1 && n <= list.Count ? list[(int)n - 1] : null;
+                }
+                string name = key as string;
+                var field = name == null ? null : target.GetType().GetField(name);
+                var property = name == null || field != null ? null : target.GetType().GetProperty(name);
+                return field != null ? field.GetValue(target) : property?.GetIndexParameters().Length == 0 ? property.GetValue(target) : null;
+            });
+        }
+
+        // Called as __len(handle).
+        private int Length(IntPtr p)
+        {
+            return Guarded(p, l =>
+            {
+                ICollection collection = ToObject(l, 1) as ICollection;
+                if (collection == null)
+                {
+                    throw new InvalidOperationException("attempt to get length of a C# object that is not a collection");
+                }
+                return collection.Count;
+            });
         }
 
         private int CollectHandle(IntPtr p)

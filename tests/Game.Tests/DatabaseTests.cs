@@ -141,14 +141,19 @@ namespace Game.Tests
                 Assert.Equal(2, sqlite.Execute("update level_upgrade_stats set level_name = 'Art'", out error));
 
                 var lua = new LuaState();
-                lua.DoString("function cb(e, r) done(e, r) end function set(f) done = f end");
-                var answers = new List<Tuple<string, DynamicList, int>>();
-                lua.GetFunction("set").Call<Action<string, DynamicList>>((e, r) => answers.Add(Tuple.Create(e, r, Environment.CurrentManagedThreadId)));
+                // The callback reads the rows' names in Lua.
+                lua.DoString(@"function cb(e, r)
+                    local names = {}
+                    for i = 1, r and #r or 0 do names[i] = r[i].level_name end
+                    done(e, table.concat(names, ','))
+                end
+                function set(f) done = f end");
+                var answers = new List<Tuple<string, string, int>>();
+                lua.GetFunction("set").Call<Action<string, string>>((e, names) => answers.Add(Tuple.Create(e, names, Environment.CurrentManagedThreadId)));
                 sqlite.QueryAsync("select level_name from level_upgrade_stats", new[] { "level_name" }, lua.GetFunction("cb"));
                 sqlite.QueryAsync("select nothing from level_upgrade_stats", new[] { "nothing" }, lua.GetFunction("cb"));
                 Assert.True(TestWorld.WaitFor(() => answers.Count == 2));
-                Tuple<string, DynamicList, int> rows = answers.Single(a => a.Item1 == null);
-                Assert.Equal(new object[] { "Art", "Art" }, rows.Item2.Select(row => row["level_name"]));
+                Assert.Equal("Art,Art", answers.Single(a => a.Item1 == null).Item2);
                 Assert.Contains("nothing", answers.Single(a => a.Item1 != null).Item1);
                 Assert.All(answers, a => Assert.Equal(Environment.CurrentManagedThreadId, a.Item3));
                 lua.Dispose();

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using HedgehogTeam.EasyTouch;
 using LuaInterface;
 using UnityEngine;
 using UnityEngine.UI;
@@ -15,7 +14,8 @@ namespace Game.Tests
     public class ScreenTests
     {
         /// <summary>
-        /// A Lua state with a listener table and functions that hand what they get to Received.
+        /// A Lua state with a listener table and functions that hand to Received the position that
+        /// Lua reads from what they get (a touch's X and Y, or a gesture's position), or nil.
         /// </summary>
         class LuaSink : IDisposable
         {
@@ -28,10 +28,11 @@ namespace Game.Tests
                 State.DoString(@"
                     listener = {}
                     function setSink(s) sink = s end
-                    function onEvent(self, key, args) sink(self == listener and key or 'another table', args) end
-                    function onBegin(g) sink('begin', g) end
-                    function onMoved(g) sink('moved', g) end
-                    function onEnded(g) sink('ended', g) end");
+                    function where(v) return v and (v.position and v.position.x .. ',' .. v.position.y or v.X .. ',' .. v.Y) end
+                    function onEvent(self, key, args) sink(self == listener and key or 'another table', where(args)) end
+                    function onBegin(g) sink('begin', where(g)) end
+                    function onMoved(g) sink('moved', where(g)) end
+                    function onEnded(g) sink('ended', where(g)) end");
                 State.GetFunction("setSink").Call((Action<string, object>)((name, value) => Received.Add((name, value))));
                 Listener = State.GetTable("listener");
             }
@@ -60,16 +61,6 @@ namespace Game.Tests
             Input.mousePosition = new Vector3(x, y, 0);
             Input.SetMouseButton(0, down);
             Step();
-        }
-
-        static Vector2 Position(object value)
-        {
-            if (value is Gesture gesture)
-            {
-                return gesture.position;
-            }
-            var args = (DynamicDictionary)value;
-            return new Vector2((float)args["X"], (float)args["Y"]);
         }
 
         [Fact]
@@ -221,8 +212,7 @@ namespace Game.Tests
                 Click(30, 40, false);
 
                 Assert.Equal(new[] { "KEY_SIMPLE_DOWN", "begin", "moved", "KEY_SIMPLE_UP", "ended" }, lua.Received.ConvertAll(r => r.name));
-                Assert.Equal(new[] { new Vector2(10, 20), new Vector2(10, 20), new Vector2(15, 25), new Vector2(30, 40), new Vector2(30, 40) },
-                    lua.Received.ConvertAll(r => Position(r.value)));
+                Assert.Equal(new[] { "10.0,20.0", "10.0,20.0", "15.0,25.0", "30.0,40.0", "30.0,40.0" }, lua.Received.ConvertAll(r => r.value));
 
                 lua.Received.Clear();
                 AppFacade.Instance.RemoveModule(typeof(LuaManager).ToString());
