@@ -25,6 +25,14 @@ public class AdmobPlugin : MonoBehaviour
             //hide banner
             admob.Admob.Instance().removeBanner("defaultBanner");
         }
+
+        if (ad != null)
+        {
+            ad.bannerEventHandler -= onBannerEvent;
+            ad.interstitialEventHandler -= onInterstitialEvent;
+            ad.rewardedVideoEventHandler -= onRewardedVideoEvent;
+            ad.nativeBannerEventHandler -= onNativeBannerEvent;
+        }
     }
 
     // Update is called once per frame
@@ -41,6 +49,7 @@ public class AdmobPlugin : MonoBehaviour
         {
             initAdmob();
         }
+        www.Dispose();
     }
 
     void initAdmob()

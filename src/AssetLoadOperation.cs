@@ -39,14 +39,14 @@ public class AssetHttpDownloadOperation : AssetLoadOperation
     protected string m_DownloadUrl;
     protected string m_TmpFilePath;     // 临时文件路径：*.tmp
     protected string m_InstallFilePath; // 安装文件路径：*.*
-    protected string m_Error;
+    protected volatile string m_Error;
     protected int m_Timeout;
     protected bool m_IsDebug = true;
     protected System.Threading.Thread m_Thread;
     protected long m_DownloadSize;
     protected long m_TotalFileSize;
     protected bool m_IsOverride;
-    private bool m_IsDone;
+    private volatile bool m_IsDone;
     private volatile bool m_ShouldStop;
 
     public AssetHttpDownloadOperation(string url, string tmpFilePath, string installFilePath, bool isOverride = false, int timeout = 5000)
@@ -140,7 +140,14 @@ public class AssetHttpDownloadOperation : AssetLoadOperation
                 request.Timeout = m_Timeout;
             }
 
-            s = request.GetResponse().GetResponseStream();
+            System.Net.HttpWebResponse response = (System.Net.HttpWebResponse)request.GetResponse();
+            if (offset > 0 && response.StatusCode != System.Net.HttpStatusCode.PartialContent)
+            {
+                // 服务器忽略了断点续传，整个文件重新写入
+                fs.SetLength(0);
+                m_DownloadSize = 0;
+            }
+            s = response.GetResponseStream();
             if (s.CanTimeout && m_Timeout >= 0)
             {
                 s.ReadTimeout = m_Timeout;
@@ -221,7 +228,9 @@ public class AssetHttpDownloadOperation : AssetLoadOperation
         {
             request.Timeout = m_Timeout;
         }
-        System.Net.HttpWebResponse response = request.GetResponse() as System.Net.HttpWebResponse;
-        return response.ContentLength;
+        using (System.Net.HttpWebResponse response = request.GetResponse() as System.Net.HttpWebResponse)
+        {
+            return response.ContentLength;
+        }
     }
 }

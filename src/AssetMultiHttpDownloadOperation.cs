@@ -219,6 +219,12 @@ public class AssetMultiHttpDownloadOperation : AssetLoadOperation
             return false;
         }
 
+        // 全部结束后，只要有失败的文件就算失败
+        if (m_DownloadingList.Count <= 0 && m_PendingList.Count <= 0 && m_FailedList.Count > 0)
+        {
+            m_Error = "Failed download";
+        }
+
         return !(m_DownloadingList.Count <= 0 && m_PendingList.Count <= 0);
     }
 

@@ -261,8 +261,11 @@ public class AssetUpdateOperation : AssetLoadOperation
 				m_Error = Fail;
 			}
 
-			// Step 8: write downloaded file list to resource path
-			SaveDownloadedFileList();
+			// Step 8: write downloaded file list to resource path, unless a file failed to move
+			if (string.IsNullOrEmpty(m_Error))
+			{
+				SaveDownloadedFileList();
+			}
 
 			m_State = State.Done;
 		}

@@ -2,16 +2,22 @@ using UnityEngine;
 
 public class CommonPrefabs : MonoBehaviour {
 
+    // The copy kept across scene loads; a lookup by name could find a newly loaded copy instead.
+    private static GameObject instance = null;
+
 	// Use this for initialization
 	void Awake () {
-        GameObject obj = GameObject.Find("CommonPrefabs");
+        GameObject obj = instance;
 
         if( (obj != null) && (obj != gameObject))
         {
             UnityEngine.Object.Destroy(gameObject);
         }
         else
+        {
+            instance = gameObject;
             UnityEngine.Object.DontDestroyOnLoad(gameObject);
+        }
 	}
 
 	// Update is called once per frame

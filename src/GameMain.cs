@@ -55,6 +55,7 @@ public class GameMain : MonoBehaviour
         else if (instance != this)
         {
             UnityEngine.Object.Destroy(gameObject);
+            return;
         }
 
         UnityEngine.Random.InitState(System.Environment.TickCount);

@@ -25,7 +25,7 @@ public static class GameSettings
     {
         DateTime dt1970 = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
         long DateTimeToInt = (long)(DateTime.Now - dt1970).TotalSeconds;
-        return DateTimeToInt + string.Empty + DateTime.Now.Millisecond;
+        return DateTimeToInt + string.Empty + DateTime.Now.Millisecond.ToString("000");
     }
 
     public static string DataPathV2

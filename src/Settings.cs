@@ -71,12 +71,14 @@ public class Settings : Zenlarel.Module
 		if (!string.IsNullOrEmpty(www.error))
 		{
 			Debug.LogError("[Settings] Initialize: fail to load config file");
+			www.Dispose();
 			yield break;
 		}
 
 		if (www.isDone)
 		{
 			string configText = www.text;
+			www.Dispose();
 			Task.Run(() => {
 				try
 				{

@@ -178,6 +178,37 @@ namespace Game.Tests
                 Assert.Equal(AssetUpdateOperation.Fail, op.Error);
                 Assert.False(File.Exists(InMain(world, "appVersion.json")));
                 Assert.False(File.Exists(InMain(world, "assetDownloadedVersions.json")));
+
+                // Nor is a downloaded file that cannot be moved into place.
+                world.Serve("1.0.0/a.txt", "a.txt h1");
+                Directory.CreateDirectory(InMain(world, "a.txt"));
+                Assert.Equal(AssetUpdateOperation.Fail, RunUpdate(world).Error);
+                Assert.False(File.Exists(InMain(world, "assetDownloadedVersions.json")));
+            }
+        }
+
+        [Fact]
+        public void DownloadsFailWhenAnyFileFailsAndStartAgainWhenTheServerSendsTheWholeFile()
+        {
+            using (var world = TestWorld.WithFileModules())
+            {
+                // Without early stop the other files still come, but the failure is reported.
+                world.Serve("1.0.0/a.txt", "a");
+                var multi = new AssetMultiHttpDownloadOperation(world.DataPath + "tmp", ".tmp", world.DataPath + "install", string.Empty, world.Url + "1.0.0/");
+                multi.AddFile(new AssetMultiHttpDownloadOperation.FileItem { fileName = "a.txt", fileSize = 1 });
+                multi.AddFile(new AssetMultiHttpDownloadOperation.FileItem { fileName = "none.txt", fileSize = 1 });
+                multi.Start();
+                Assert.True(TestWorld.WaitFor(() => !multi.Update()));
+                Assert.Equal("Failed download", multi.Error);
+                Assert.True(File.Exists(world.DataPath + "install/a.txt"));
+
+                // A resumed file whose range the server ignores is written from its start.
+                File.WriteAllText(world.DataPath + "tmp/r.tmp", "abc");
+                var single = new AssetHttpDownloadOperation(world.Answer("0123456789", "whole") + "r", world.DataPath + "tmp/r.tmp", world.DataPath + "install/r");
+                single.Start();
+                Assert.True(TestWorld.WaitFor(single.IsDone));
+                Assert.Null(single.Error);
+                Assert.Equal("0123456789", File.ReadAllText(world.DataPath + "install/r"));
             }
         }
 

@@ -1,9 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 using Zenlarel;
@@ -35,6 +39,7 @@ namespace Game.Tests
         public readonly string Url;
         public readonly string DataPath;
         private Process m_Server;
+        private List<HttpListener> m_Listeners = new List<HttpListener>();
 
         public TestWorld(bool startServer = true)
         {
@@ -76,6 +81,52 @@ namespace Game.Tests
         {
             Directory.CreateDirectory(Path.GetDirectoryName(ServerFolder + "/" + name));
             File.WriteAllText(ServerFolder + "/" + name, text);
+        }
+
+        /// <summary>
+        /// Answers requests on a port of its own, each with the next answer (the last repeats):
+        /// "whole" sends body with 200 whatever range was asked, "unsized" the same without a
+        /// length, "cut" its length and three bytes before dropping the connection, "range" 206
+        /// with the bytes from the range's start. Returns the URL.
+        /// </summary>
+        public string Answer(string body, params string[] answers)
+        {
+            var listener = new HttpListener();
+            string url = "http://127.0.0.1:" + FreePort() + "/";
+            listener.Prefixes.Add(url);
+            listener.Start();
+            m_Listeners.Add(listener);
+            byte[] data = Encoding.UTF8.GetBytes(body);
+            Task.Run(() =>
+            {
+                for (int i = 0; listener.IsListening; i++)
+                {
+                    HttpListenerContext context = listener.GetContext();
+                    string answer = answers[Math.Min(i, answers.Length - 1)];
+                    string range = context.Request.Headers["Range"];
+                    byte[] sent = answer == "range" && range != null ? data.Skip(int.Parse(range.Substring(6).TrimEnd('-'))).ToArray() : data;
+                    context.Response.StatusCode = sent == data ? 200 : 206;
+                    context.Response.SendChunked = answer == "unsized";
+                    if (answer != "unsized")
+                    {
+                        context.Response.ContentLength64 = sent.Length;
+                    }
+                    if (context.Request.HttpMethod != "HEAD")
+                    {
+                        context.Response.OutputStream.Write(sent, 0, answer == "cut" ? 3 : sent.Length);
+                        context.Response.OutputStream.Flush();
+                    }
+                    if (answer == "cut")
+                    {
+                        context.Response.Abort();
+                    }
+                    else
+                    {
+                        context.Response.Close();
+                    }
+                }
+            });
+            return url;
         }
 
         /// <summary>
@@ -132,6 +183,7 @@ namespace Game.Tests
 
         public void Dispose()
         {
+            m_Listeners.ForEach(listener => listener.Close());
             Engine.Reset();
             TestFacade.Clear();
             if (m_Server != null)
