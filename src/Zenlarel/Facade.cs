@@ -102,7 +102,10 @@ namespace Zenlarel
                 return;
             }
 
-            if (!string.IsNullOrEmpty(module.Alias))
+            // The alias is removed only while it is still this module's; a later module may have
+            // taken it over.
+            string aliasOwner = null;
+            if (!string.IsNullOrEmpty(module.Alias) && m_Aliases.TryGetValue(module.Alias, out aliasOwner) && aliasOwner == typeName)
             {
                 m_Aliases.Remove(module.Alias);
             }

@@ -110,6 +110,11 @@ namespace Game.Tests
                 Assert.Equal(0, PlayerPrefs.GetInt("DatabaseVersion_b", -1));
                 Assert.Contains("t", Tables("b"));
 
+                // So does an entry that is not an object of versions.
+                error = Upgrade("{\"c\": 3, \"b\": {\"0\": [\"create table t (a)\"], \"1\": [\"create table w (a)\"]}}").Error;
+                Assert.StartsWith("Fail to update c - ", error);
+                Assert.Contains("w", Tables("b"));
+
                 Assert.Equal("invalid json format of Configs/database.json", Upgrade("{\"a\": ").Error);
                 File.Delete(DatabaseJson);
                 Assert.Equal("fail to find Configs/database.json", Upgrade().Error);
@@ -157,6 +162,11 @@ namespace Game.Tests
                 Assert.Contains("nothing", answers.Single(a => a.Item1 != null).Item1);
                 Assert.All(answers, a => Assert.Equal(Environment.CurrentManagedThreadId, a.Item3));
                 lua.Dispose();
+
+                // Queries on worker threads share the accesses: still one a name.
+                var accesses = new System.Collections.Concurrent.ConcurrentBag<SQLiteAccess>();
+                System.Threading.Tasks.Parallel.For(0, 40000, i => accesses.Add(sqlite.GetDbAccess("db" + i % 10000)));
+                Assert.Equal(10000, accesses.Distinct().Count());
             }
         }
 
@@ -246,6 +256,12 @@ namespace Game.Tests
                 Assert.StartsWith("fail to load remote manifest version - ", Release(null).Error);
                 Assert.Equal("invalid format of remote manifest", Release("{\"items\": [").Error);
                 Assert.True(File.Exists(version));
+
+                // A queue starts it too.
+                var queue = new QueueOperation();
+                queue.addOperation(new ReleaseAssetsOperation("none.json", "none_version.json", "None"));
+                Assert.True(TestWorld.WaitFor(() => !queue.Update()));
+                Assert.Contains("fail to load remote manifest version - ", queue.Error);
             }
         }
     }

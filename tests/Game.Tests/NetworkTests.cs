@@ -203,8 +203,11 @@ namespace Game.Tests
 
                 var info = new DynamicDictionary();
                 info.set("nickname", "bo");
+                info.set("age", 7);
                 nm.SubmitUserInfo(info);
-                Assert.Equal("/weChat", (string)script.Echo("data")["path"]);
+                echo = script.Echo("data");
+                Assert.Equal("/weChat", (string)echo["path"]);
+                Assert.Equal("nickname=bo&age=7", (string)echo["body"]);
 
                 nm.Sync(7, "Users", 100, "[1]");
                 echo = script.Echo("data");

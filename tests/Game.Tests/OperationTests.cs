@@ -148,11 +148,13 @@ namespace Game.Tests
                 Directory.CreateDirectory(world.DataPath + "tmp");
                 File.WriteAllText(temporary, "abcd");
                 var op = new HttpDownload(world.Url + "d.txt", temporary, installed);
+                op.RetainData = true;
                 op.Start();
                 Drive(op.Update);
 
                 Assert.True(string.IsNullOrEmpty(op.Error));
                 Assert.Equal("abcd456789", File.ReadAllText(installed));
+                Assert.Equal("abcd456789", op.text);
                 Assert.False(File.Exists(temporary));
                 Assert.Equal(1.0f, op.Progress);
 
@@ -164,6 +166,32 @@ namespace Game.Tests
                 Drive(op.Update);
                 Assert.True(string.IsNullOrEmpty(op.Error));
                 Assert.Equal("abcd456789", op.text);
+            }
+        }
+
+        [Fact]
+        public void AnHttpDownloadStartsOverWhenTheRangeIsIgnoredAndTakesUnsizedAndRetriedCutAnswers()
+        {
+            using (var world = TestWorld.WithFileModules())
+            {
+                string temporary = world.DataPath + "tmp/d.tmp";
+                string installed = world.DataPath + "install/d";
+                Directory.CreateDirectory(world.DataPath + "tmp");
+                Directory.CreateDirectory(world.DataPath + "install");
+                foreach (var answers in new[] { new[] { "whole" }, new[] { "unsized" }, new[] { "cut", "range" } })
+                {
+                    File.WriteAllText(temporary, "ab");
+                    File.Delete(installed);
+                    var op = new HttpDownload(world.Answer("0123456789", answers), temporary, installed);
+                    op.RetainData = true;
+                    op.Tries = answers.Length;
+                    op.Start();
+                    Drive(op.Update);
+
+                    Assert.True(string.IsNullOrEmpty(op.Error), answers[0] + ": " + op.Error);
+                    Assert.Equal("0123456789", File.ReadAllText(installed));
+                    Assert.Equal("0123456789", op.text);
+                }
             }
         }
 
@@ -250,6 +278,35 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnUnzipOpensItsArchiveWithThePasswordIntoTheCurrentFolderWhenNoneIsGiven()
+        {
+            using (var world = new TestWorld(false))
+            {
+                string zip = world.Folder + "/p.zip";
+                using (var stream = new ICSharpCode.SharpZipLib.Zip.ZipOutputStream(File.Create(zip)))
+                {
+                    stream.Password = "secret";
+                    stream.PutNextEntry(new ICSharpCode.SharpZipLib.Zip.ZipEntry("p.txt"));
+                    stream.Write(new byte[] { (byte)'o', (byte)'k' }, 0, 2);
+                }
+                string current = Directory.GetCurrentDirectory();
+                Directory.SetCurrentDirectory(world.Folder);
+                try
+                {
+                    var op = new FileUnzipOperation(zip, string.Empty, "secret");
+                    op.Start();
+                    Drive(op.Update);
+                    Assert.Null(op.Error);
+                }
+                finally
+                {
+                    Directory.SetCurrentDirectory(current);
+                }
+                Assert.Equal("ok", File.ReadAllText(world.Folder + "/p.txt"));
+            }
+        }
+
+        [Fact]
         public void UnzipProgressStaysWithinOneWhileEntriesAreWritten()
         {
             using (var world = new TestWorld(false))
@@ -309,6 +366,12 @@ namespace Game.Tests
                 Assert.Equal("errors - \nmissing file to unzip\n", queue.Error);
                 Assert.True(File.Exists(world.Folder + "/again/f.txt"));
                 Assert.False(Directory.Exists(world.Folder + "/never"));
+
+                // The queue starts what it runs: a ping of this machine answers.
+                queue = new WatchedQueue();
+                queue.addOperation(new PingOperation("127.0.0.1", 5));
+                Drive(queue.Update);
+                Assert.Null(queue.Error);
             }
         }
 

@@ -156,7 +156,7 @@ namespace Zenlarel.Modules
         /// Clears any earlier error. If the install file already exists there is no network access:
         /// it is either read back through WWW (RetainData) or marked done at progress 1.
         /// </summary>
-        public void Start()
+        public override void Start()
         {
             m_ShouldStop = false;
             m_Error = string.Empty;
@@ -267,8 +267,12 @@ namespace Zenlarel.Modules
                 }
                 catch (System.Exception ex)
                 {
-                    // Non-web exceptions are recorded, and the attempt repeats while tries remain.
-                    m_Error = ex.ToString();
+                    // Non-web exceptions repeat the attempt while tries remain, and are recorded
+                    // only once they run out.
+                    if (tries <= 0)
+                    {
+                        m_Error = ex.ToString();
+                    }
                 }
             } while (tries > 0);
 
@@ -301,6 +305,11 @@ namespace Zenlarel.Modules
                     // starts from an empty file instead.
                     if (!m_Overwrite && System.IO.File.Exists(m_TmpFilePath))
                     {
+                        // Retained data starts with the bytes the temp file already holds.
+                        if (m_RetainData)
+                        {
+                            m_Data = System.IO.File.ReadAllBytes(m_TmpFilePath);
+                        }
                         writeFile = System.IO.File.OpenWrite(m_TmpFilePath);
                         startBytePosition = writeFile.Length;
                         writeFile.Seek(startBytePosition, System.IO.SeekOrigin.Begin);
@@ -334,13 +343,23 @@ namespace Zenlarel.Modules
                 }
 
                 response = (HttpWebResponse)request.GetResponse();
+                if (startBytePosition > 0 && response.StatusCode != HttpStatusCode.PartialContent)
+                {
+                    // The server ignored the range and sends the whole file, so it is written
+                    // from the start.
+                    writeFile.SetLength(0);
+                    startBytePosition = 0;
+                    DownloadSize = 0;
+                    m_Data = null;
+                }
                 // ContentLength counts only the remaining bytes, e.g. a 3000-byte temp file plus a
-                // 7000-byte response gives a total of 10000.
-                m_TotalFileSize = response.ContentLength + startBytePosition;
+                // 7000-byte response gives a total of 10000. Without a length (chunked) the total
+                // stays -1 until the stream has ended.
+                m_TotalFileSize = response.ContentLength < 0 ? -1 : response.ContentLength + startBytePosition;
 
                 if (m_RetainData && m_Data == null)
                 {
-                    m_Data = new byte[m_TotalFileSize];
+                    m_Data = new byte[System.Math.Max(m_TotalFileSize, 0)];
                 }
 
                 int bytesSize = 0;
@@ -384,7 +403,12 @@ namespace Zenlarel.Modules
                     writeFile.Close();
                 }
 
-                if (DownloadSize >= m_TotalFileSize)
+                if (m_TotalFileSize < 0 && !m_ShouldStop)
+                {
+                    m_TotalFileSize = DownloadSize;
+                }
+
+                if (m_TotalFileSize >= 0 && DownloadSize >= m_TotalFileSize)
                 {
                     if (m_EnableWriteFile)
                     {

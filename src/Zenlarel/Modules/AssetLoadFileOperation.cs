@@ -63,9 +63,9 @@ namespace Zenlarel.Modules
 
         /// <summary>
         /// Search paths must be added before this call. If no path holds the file, it falls back to
-        /// the app content path. This method hides Operation.Start.
+        /// the app content path.
         /// </summary>
-        public void Start()
+        public override void Start()
         {
             string prefix = "file://";
             if (m_Deepin)

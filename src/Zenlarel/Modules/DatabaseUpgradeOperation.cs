@@ -77,9 +77,9 @@ namespace Zenlarel.Modules
 
         /// <summary>
         /// Must be called before Update, because Update reads m_LoadConfigOp in the LoadConfig
-        /// state. It hides Operation.Start, so a QueueOperation never reaches it.
+        /// state.
         /// </summary>
-        public void Start()
+        public override void Start()
         {
             string url = PathUtil.WrapWWWPath(Application.streamingAssetsPath + "/" + m_ConfigFileName);
             m_LoadConfigOp = new UnityEngine.WWW(url);
@@ -95,6 +95,7 @@ namespace Zenlarel.Modules
                 m_Progress = m_LoadConfigOp.progress * (1.0f - m_ProgressRatioForUpgrade);
                 if (!string.IsNullOrEmpty(m_LoadConfigOp.error))
                 {
+                    m_LoadConfigOp.Dispose();
                     m_Error = "fail to find " + m_ConfigFileName;
                     m_State = State.Done;
                     return false;
@@ -248,50 +249,52 @@ namespace Zenlarel.Modules
                     }
                     newVersion = -1;
 
-                    // 如果 版本号 小于 0，说明旧版本号不存在了，所以需要重建数据库
-                    if (oldVersion < 0)
-                    {
-                        // Removing the file means scripts from the lowest version run against an
-                        // empty database.
-                        string dbFilePath = m_DatabasePath + databaseName + ".db";
-                        if (File.Exists(dbFilePath))
-                        {
-                            File.Delete(dbFilePath);
-                        }
-                    }
-
-                    // 给数据库应用脚本
-                    JObject jAllScripts = jDatabase.Value.Value<JObject>();
-                    versions.Clear();
-                    // 获取脚本的版本号
-                    foreach (JProperty jScriptVersion in jAllScripts.Properties())
-                    {
-                        int version = 0;
-                        // Script keys that are not integers are ignored.
-                        if (int.TryParse(jScriptVersion.Name, out version))
-                        {
-                            versions.Add(version);
-                        }
-                    }
-                    // 对版本信息进行排序
-                    versions.Sort(delegate(int left, int right)
-                    {
-                        if(left > right)
-                        {
-                            return 1;
-                        }
-                        else if(left == right)
-                        {
-                            return 0;
-                        }
-                        else
-                        {
-                            return -1;
-                        }
-                    });
-
+                    // Everything that can fail for one database is inside the try, so a bad
+                    // entry or file is recorded as its error and the others still run.
                     try
                     {
+                        // 如果 版本号 小于 0，说明旧版本号不存在了，所以需要重建数据库
+                        if (oldVersion < 0)
+                        {
+                            // Removing the file means scripts from the lowest version run against an
+                            // empty database.
+                            string dbFilePath = m_DatabasePath + databaseName + ".db";
+                            if (File.Exists(dbFilePath))
+                            {
+                                File.Delete(dbFilePath);
+                            }
+                        }
+
+                        // 给数据库应用脚本
+                        JObject jAllScripts = jDatabase.Value.Value<JObject>();
+                        versions.Clear();
+                        // 获取脚本的版本号
+                        foreach (JProperty jScriptVersion in jAllScripts.Properties())
+                        {
+                            int version = 0;
+                            // Script keys that are not integers are ignored.
+                            if (int.TryParse(jScriptVersion.Name, out version))
+                            {
+                                versions.Add(version);
+                            }
+                        }
+                        // 对版本信息进行排序
+                        versions.Sort(delegate(int left, int right)
+                        {
+                            if(left > right)
+                            {
+                                return 1;
+                            }
+                            else if(left == right)
+                            {
+                                return 0;
+                            }
+                            else
+                            {
+                                return -1;
+                            }
+                        });
+
                         m_DbAccesses.TryGetValue(databaseName, out dbAccess);
                         count2 = 0;
                         foreach (int version in versions)

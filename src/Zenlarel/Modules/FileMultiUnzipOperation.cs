@@ -36,9 +36,10 @@ namespace Zenlarel.Modules
                 {
                     _finished += _op.Progress;
                 }
-                // Each archive counts as 1. For example, 4 files with one finished and one at 0.5
-                // gives 1.5 / 4 = 0.375.
-                return _finished / m_FileList.Count;
+                // Each queued archive counts as 1. For example, 4 archives with one finished and one
+                // at 0.5 gives 1.5 / 4 = 0.375. With none queued there is nothing left to do.
+                int _total = m_OpPending.Count + m_OpRunning.Count + m_OpFinished.Count + m_OpFailed.Count;
+                return _total > 0 ? _finished / _total : 1.0f;
             }
         }
 
@@ -47,7 +48,7 @@ namespace Zenlarel.Modules
             m_FileList.Add(fileItem);
         }
 
-        public void Start()
+        public override void Start()
         {
             foreach (ZipFileItem file in m_FileList)
             {

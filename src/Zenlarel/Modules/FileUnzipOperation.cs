@@ -57,7 +57,8 @@ namespace Zenlarel.Modules
                 return;
             }
 
-            if(!Directory.Exists(m_UnzippedFolder))
+            // An empty folder is the current directory, which exists.
+            if(!string.IsNullOrEmpty(m_UnzippedFolder) && !Directory.Exists(m_UnzippedFolder))
             {
                 Directory.CreateDirectory(m_UnzippedFolder);
             }
@@ -116,6 +117,7 @@ namespace Zenlarel.Modules
                 // the ZipInputStream.
                 zf = new ICSharpCode.SharpZipLib.Zip.ZipFile(m_FileToUnzip);
                 zis = new ICSharpCode.SharpZipLib.Zip.ZipInputStream(File.OpenRead(m_FileToUnzip));
+                zis.Password = m_Password;
 
                 // Every entry counts, skipped ones included, so progress reaches 1 after the
                 // last entry. For example, 3 of 10 entries read gives 0.3.

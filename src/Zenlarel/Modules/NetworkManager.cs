@@ -64,6 +64,7 @@ namespace Zenlarel.Modules
             yield return request.SendWebRequest();
 
             OnRequestCompleted(request, requestId);
+            request.Dispose();
         }
 
         private IEnumerator _Post(string uri, LuaTable postData, LuaTable headerData, int requestId)
@@ -85,6 +86,7 @@ namespace Zenlarel.Modules
             yield return request.SendWebRequest();
 
             OnRequestCompleted(request, requestId);
+            request.Dispose();
         }
 
         private IEnumerator _Put(string uri, string putData, LuaTable headerData, int requestId)
@@ -98,6 +100,7 @@ namespace Zenlarel.Modules
             yield return request.SendWebRequest();
 
             OnRequestCompleted(request, requestId);
+            request.Dispose();
         }
 
         private IEnumerator _Delete(string uri, LuaTable headerData, int requestId)
@@ -111,6 +114,7 @@ namespace Zenlarel.Modules
             yield return request.SendWebRequest();
 
             OnRequestCompleted(request, requestId);
+            request.Dispose();
         }
 
         protected void FillHeaders(UnityWebRequest req, LuaTable headerData)

@@ -31,8 +31,7 @@ namespace Zenlarel.Modules
         }
 
         /// <summary>
-        /// The queue calls this. A subclass that declares its own Start hides it and is not reached
-        /// through the base type.
+        /// The queue calls this; a subclass overrides it to begin its work.
         /// </summary>
         public virtual void Start()
         {

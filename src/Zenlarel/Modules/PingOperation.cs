@@ -35,7 +35,7 @@ namespace Zenlarel.Modules
             get { return m_IsDone ? 1.0f : 0.0f; }
         }
 
-        public void Start()
+        public override void Start()
         {
             m_Ping = new Ping(m_Url);
         }

@@ -72,7 +72,7 @@ namespace Zenlarel.Modules
             get { return m_ManifestFileName; }
         }
 
-        public void Start()
+        public override void Start()
         {
             m_Progress = 0.0f;
             // Both resource roots are searched, and a listed name is deleted from each of them.

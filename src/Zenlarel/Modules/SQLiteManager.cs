@@ -35,20 +35,24 @@ namespace Zenlarel.Modules
 
         /// <summary>
         /// The cache key is the name exactly as given. "zenlarel" and "zenlarel.db" therefore get
-        /// two separate accesses to the same file.
+        /// two separate accesses to the same file. QueryAsync calls this from a worker thread, so
+        /// the cache is locked.
         /// </summary>
         public SQLiteAccess GetDbAccess(string databaseName)
         {
-            SQLiteAccess dbaccess = null;
-            if (m_dbAccesses.TryGetValue(databaseName, out dbaccess))
+            lock (m_dbAccesses)
             {
+                SQLiteAccess dbaccess = null;
+                if (m_dbAccesses.TryGetValue(databaseName, out dbaccess))
+                {
+                    return dbaccess;
+                }
+
+                string connectionString = GetConnectionString(databaseName);
+                dbaccess = new SQLiteAccess(connectionString);
+                m_dbAccesses.Add(databaseName, dbaccess);
                 return dbaccess;
             }
-
-            string connectionString = GetConnectionString(databaseName);
-            dbaccess = new SQLiteAccess(connectionString);
-            m_dbAccesses.Add(databaseName, dbaccess);
-            return dbaccess;
         }
 
         /// <summary>

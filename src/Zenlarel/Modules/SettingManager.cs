@@ -67,12 +67,14 @@ namespace Zenlarel.Modules
             if (!string.IsNullOrEmpty(www.error))
             {
                 Debug.LogError("[SettingManager] Initialize: fail to load config file.");
+                www.Dispose();
                 yield break;
             }
 
             if (www.isDone)
             {
                 string jsonText = www.text;
+                www.Dispose();
                 bool isDone = false;
                 // Read before Task.Run, so the Android Java calls stay on the coroutine's thread
                 // and the task only parses strings.
@@ -90,9 +92,9 @@ namespace Zenlarel.Modules
                         Debug.LogError("[SettingManager] Initialize: " + ex);
                     }
 
-                    // Blank launch text, always the case off Android, leaves m_InitParams null, so
-                    // GetInitParam returns its defaults.
-                    if (initParamsText.Trim() != string.Empty)
+                    // Blank or null launch text, always blank off Android, leaves m_InitParams
+                    // null, so GetInitParam returns its defaults.
+                    if (initParamsText != null && initParamsText.Trim() != string.Empty)
                     {
                         try
                         {

@@ -99,6 +99,7 @@ namespace Zenlarel.Old
             {
                 callback(ERROR_HTTP_STATUS, string.Format("invalid response code {0}", request.responseCode), null);
             }
+            request.Dispose();
         }
 
         public void ValidateCode(string mobile, string code)
@@ -140,6 +141,7 @@ namespace Zenlarel.Old
                 callback(ERROR_HTTP_STATUS,
                      string.Format("invalid response code {0}", request.responseCode), string.Empty);
             }
+            request.Dispose();
         }
 
         public void SubmitUserInfo(DynamicDictionary args)
@@ -167,9 +169,9 @@ namespace Zenlarel.Old
             var form = new WWWForm();
             args.ForEach(delegate (string k, object v)
             {
-                // The "as string" cast passes null for any value that is not a string. param_str
-                // is only built for the log line below and keeps a trailing "&".
-                form.AddField(k, v as string);
+                // Values go as their invariant text, e.g. 7 as "7". param_str is only built for
+                // the log line below and keeps a trailing "&".
+                form.AddField(k, Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture));
                 param_str += k + "=" + v + "&";
             });
             Debug.Log(param_str);
@@ -189,6 +191,7 @@ namespace Zenlarel.Old
                 callback(ERROR_HTTP_STATUS,
                      string.Format("invalid response code {0}", request.responseCode), string.Empty);
             }
+            request.Dispose();
         }
 
         public void Sync_v1(int accountId, string data, int requestId)
@@ -237,6 +240,7 @@ namespace Zenlarel.Old
             {
                 callback(ERROR_HTTP_STATUS, string.Format("invalid response code {0}", request.responseCode), null);
             }
+            request.Dispose();
         }
 
         /// <summary>
@@ -291,6 +295,7 @@ namespace Zenlarel.Old
             {
                 callback(ERROR_HTTP_STATUS, String.Format("invalid response code {0}", request.responseCode), null);
             }
+            request.Dispose();
         }
 
         /// <summary>
@@ -345,6 +350,7 @@ namespace Zenlarel.Old
             resp.set("responseCode", (int)req.responseCode);
             resp.set("responseBody", req.downloadHandler != null ? req.downloadHandler.text : string.Empty);
             Notify(ON_REQUEST_COMPLETED, resp);
+            req.Dispose();
         }
 
         private IEnumerator _Post(string uri, LuaTable postData, LuaTable headerData, int requestId)
@@ -384,6 +390,7 @@ namespace Zenlarel.Old
             resp.set("responseCode", (int)req.responseCode);
             resp.set("responseBody", req.downloadHandler != null ? req.downloadHandler.text : string.Empty);
             Notify(ON_REQUEST_COMPLETED, resp);
+            req.Dispose();
         }
 
         private IEnumerator _PostV2(string uri, LuaTable postData, LuaTable headerData, int requestId)
@@ -421,6 +428,7 @@ namespace Zenlarel.Old
             resp.set("responseCode", (int)req.responseCode);
             resp.set("responseBody", req.downloadHandler != null ? req.downloadHandler.text : string.Empty);
             Notify(ON_REQUEST_COMPLETED, resp);
+            req.Dispose();
         }
 
         private string _WrapUrl(string uri)

@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         private static readonly HttpClient s_Client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
 
@@ -123,6 +123,17 @@ namespace UnityEngine.Networking
         public UnityWebRequestAsyncOperation Send()
         {
             return SendWebRequest();
+        }
+
+        /// <summary>
+        /// Releases the request's body.
+        /// </summary>
+        public void Dispose()
+        {
+            if (m_Content != null)
+            {
+                m_Content.Dispose();
+            }
         }
 
         private async Task Run()
