@@ -64,7 +64,6 @@ namespace Zenlarel.Modules
             yield return request.SendWebRequest();
 
             OnRequestCompleted(request, requestId);
-            request.Dispose();
         }
 
         private IEnumerator _Post(string uri, LuaTable postData, LuaTable headerData, int requestId)
@@ -86,7 +85,6 @@ namespace Zenlarel.Modules
             yield return request.SendWebRequest();
 
             OnRequestCompleted(request, requestId);
-            request.Dispose();
         }
 
         private IEnumerator _Put(string uri, string putData, LuaTable headerData, int requestId)
@@ -100,7 +98,6 @@ namespace Zenlarel.Modules
             yield return request.SendWebRequest();
 
             OnRequestCompleted(request, requestId);
-            request.Dispose();
         }
 
         private IEnumerator _Delete(string uri, LuaTable headerData, int requestId)
@@ -114,7 +111,6 @@ namespace Zenlarel.Modules
             yield return request.SendWebRequest();
 
             OnRequestCompleted(request, requestId);
-            request.Dispose();
         }
 
         protected void FillHeaders(UnityWebRequest req, LuaTable headerData)
@@ -155,6 +151,8 @@ namespace Zenlarel.Modules
             rep.set("responseCode", (int)req.responseCode);
             rep.set("responseBody", req.downloadHandler != null ? req.downloadHandler.text : string.Empty);
             Notify(kOnRequestCompleted, rep);
+            // Reported, so the request is released.
+            req.Dispose();
         }
 
         /// <summary>
