@@ -173,7 +173,7 @@ public class AssetUpdateOperation : AssetLoadOperation
 		else if (m_State == State.Upgrade)
 		{
 			// Step 5: check all downloading request ( till there is no more waiting request and no active downloading request)
-			float progressForUpgrade = ((float)m_UpgradeOp.DownloadSize) / Mathf.Max ((float)m_UpgradeOp.TotalFileSize, Mathf.Epsilon);
+			float progressForUpgrade = m_UpgradeOp.DownloadSize / Mathf.Max (m_UpgradeOp.TotalFileSize, Mathf.Epsilon);
 			m_Progress = progressForUpgrade * (1.0f - m_ProgressRatioForUnzip);
 
 			Debug.Log("AssetUpdateOperation > upgrade: progress = " + m_Progress);

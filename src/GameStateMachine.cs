@@ -16,7 +16,7 @@ public class GameStateMachine : Zenlarel.Module
     {
         GameStateBase prevState = currentState;
 
-        currentState = (GameStateBase)gameObject.AddComponent<T>();
+        currentState = gameObject.AddComponent<T>();
         if (prevState != null)
         {
             prevState.PrepareExit();

@@ -78,7 +78,7 @@ namespace Zenlarel.Modules
                 {
                     // Progress follows the byte counts, e.g. 4096 of 16384 gives 0.25. It stays 0
                     // while the total size is unknown.
-                    m_Progress = Mathf.Clamp01((float)m_DownloadSize / (float)m_TotalFileSize);
+                    m_Progress = Mathf.Clamp01((float)m_DownloadSize / m_TotalFileSize);
                 }
                 else
                 {

@@ -89,7 +89,7 @@ namespace Zenlarel.Old
             {
                 callback(ERROR_REQUEST, request.error, null);
             }
-            else if (request.responseCode == (long)200)
+            else if (request.responseCode == 200)
             {
                 // The error is null on success here, while ValidateCode and SubmitUserInfo send an
                 // empty string. Listeners have to accept both.
@@ -132,7 +132,7 @@ namespace Zenlarel.Old
             {
                 callback(ERROR_REQUEST, request.error, string.Empty);
             }
-            else if (request.responseCode == (long)200)
+            else if (request.responseCode == 200)
             {
                 callback(0, string.Empty, request.downloadHandler.text);
             }
@@ -182,7 +182,7 @@ namespace Zenlarel.Old
             {
                 callback(ERROR_REQUEST, request.error, string.Empty);
             }
-            else if (request.responseCode == (long)200)
+            else if (request.responseCode == 200)
             {
                 callback(0, string.Empty, request.downloadHandler.text);
             }
@@ -232,7 +232,7 @@ namespace Zenlarel.Old
             {
                 callback(ERROR_REQUEST, request.error, null);
             }
-            else if (request.responseCode == (long)200)
+            else if (request.responseCode == 200)
             {
                 callback(0, null, request.downloadHandler.text);
             }
@@ -287,7 +287,7 @@ namespace Zenlarel.Old
             {
                 callback(ERROR_REQUEST, request.error, null);
             }
-            else if (request.responseCode == (long)200)
+            else if (request.responseCode == 200)
             {
                 callback(ERROR_NONE, null, request.downloadHandler.text);
             }
