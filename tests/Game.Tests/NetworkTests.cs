@@ -196,7 +196,7 @@ namespace Game.Tests
                 JObject echo = script.Echo("data");
                 Assert.Equal("/sms", (string)echo["path"]);
                 Assert.Equal("mobile=138", (string)echo["body"]);
-                Assert.Equal(0, script.Results[0].args["state"]);
+                Assert.Equal(NetworkManager.ERROR_NONE, script.Results[0].args["state"]);
 
                 nm.ValidateCode("138", "42");
                 Assert.Equal("mobile=138&code=42", (string)script.Echo("data")["body"]);

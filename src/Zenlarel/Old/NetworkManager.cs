@@ -93,7 +93,7 @@ namespace Zenlarel.Old
             {
                 // The error is null on success here, while ValidateCode and SubmitUserInfo send an
                 // empty string. Listeners have to accept both.
-                callback(0, null, request.downloadHandler.text);
+                callback(ERROR_NONE, null, request.downloadHandler.text);
             }
             else
             {
@@ -134,7 +134,7 @@ namespace Zenlarel.Old
             }
             else if (request.responseCode == 200)
             {
-                callback(0, string.Empty, request.downloadHandler.text);
+                callback(ERROR_NONE, string.Empty, request.downloadHandler.text);
             }
             else
             {
@@ -184,7 +184,7 @@ namespace Zenlarel.Old
             }
             else if (request.responseCode == 200)
             {
-                callback(0, string.Empty, request.downloadHandler.text);
+                callback(ERROR_NONE, string.Empty, request.downloadHandler.text);
             }
             else
             {
@@ -234,7 +234,7 @@ namespace Zenlarel.Old
             }
             else if (request.responseCode == 200)
             {
-                callback(0, null, request.downloadHandler.text);
+                callback(ERROR_NONE, null, request.downloadHandler.text);
             }
             else
             {
