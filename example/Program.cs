@@ -7,7 +7,7 @@ using UnityEngine.UI;
 Application.dataPath = Path.Combine(Directory.GetCurrentDirectory(), "Assets").Replace('\\', '/');
 Application.streamingAssetsPath = Application.dataPath + "/StreamingAssets";
 
-Camera mainCamera = new GameObject("Main Camera").AddComponent<Camera>();
+new GameObject("Main Camera").AddComponent<Camera>();
 
 GameObject splashTransition = new GameObject("SplashTransition");
 SplashBehaviour splash = splashTransition.AddComponent<SplashBehaviour>();

@@ -30,7 +30,7 @@ public class AssetLoadTextureOperation : AssetLoadOperation
             return false;
         }
 
-        return (m_Texture==null)?true:false;
+        return m_Texture==null;
     }
 
     public override bool IsDone()

@@ -7,9 +7,7 @@ public class CommonPrefabs : MonoBehaviour {
 
 	// Use this for initialization
 	void Awake () {
-        GameObject obj = instance;
-
-        if( (obj != null) && (obj != gameObject))
+        if( (instance != null) && (instance != gameObject))
         {
             UnityEngine.Object.Destroy(gameObject);
         }

@@ -121,7 +121,7 @@ public class GameMain : MonoBehaviour
         GameObject TV_ICON = GameObject.Find("TV_ICON");
         if (TV_ICON != null)
         {
-            TV_ICON.SetActive(isDangBei ? true : false);
+            TV_ICON.SetActive(isDangBei);
         }
     }
 

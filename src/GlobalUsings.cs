@@ -3,5 +3,3 @@ global using Zenlarel;
 global using Zenlarel.Modules;
 // The NetworkManager the root scripts register and call is the one with the account calls.
 global using NetworkManager = Zenlarel.Old.NetworkManager;
-// Local file loads of the root scripts are the module operation.
-global using AssetLoadFileOperation = Zenlarel.Modules.AssetLoadFileOperation;

@@ -64,7 +64,7 @@ public class Settings : Zenlarel.Module
 			protocol = "file://";
 		}
 
-		string configPath = protocol + GameSettings.AppContentPath + "" + "Configs/config.json";
+		string configPath = protocol + GameSettings.AppContentPath + "Configs/config.json";
 		WWW www = new WWW(configPath);
 		yield return www; // 加载配置文件
 

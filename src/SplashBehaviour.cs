@@ -52,10 +52,9 @@ public class SplashBehaviour : MonoBehaviour
     }
     void Change (bool blank, float scale)
     {
-        float length = scale;
         // Dividing by the main camera's aspect keeps the mask proportional on screen, e.g. 16:9
         // makes Y 0.5625 of X.
-        float width = length / Camera.main.aspect;
+        float scaleY = scale / Camera.main.aspect;
 
         if (blank)
         {
@@ -68,8 +67,8 @@ public class SplashBehaviour : MonoBehaviour
             image.material.SetFloat("_MaskPivotY", 0.5f);
         }
 
-        image.material.SetFloat("_MaskScaleX", length);
-        image.material.SetFloat("_MaskScaleY", width);
+        image.material.SetFloat("_MaskScaleX", scale);
+        image.material.SetFloat("_MaskScaleY", scaleY);
 
     }
 

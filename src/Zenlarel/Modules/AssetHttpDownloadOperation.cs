@@ -283,8 +283,7 @@ namespace Zenlarel.Modules
         private bool MyRemoteCertificateValidationCallback(System.Object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
         {
             //如果验证成功
-            bool isOk = sslPolicyErrors == SslPolicyErrors.None;
-            return isOk;
+            return sslPolicyErrors == SslPolicyErrors.None;
         }
         /// <summary>
         /// One attempt. A completed file is installed; an incomplete one sets m_Error without
