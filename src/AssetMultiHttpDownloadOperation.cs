@@ -244,9 +244,9 @@ public class AssetMultiHttpDownloadOperation : AssetLoadOperation
         it = m_DownloadingList.First;
         while (it != null)
         {
-            LinkedListNode<AssetHttpDownloadOperation> jt = it;
+            LinkedListNode<AssetHttpDownloadOperation> listNode = it;
             it = it.Next;
-            AssetHttpDownloadOperation ao = jt.Value;
+            AssetHttpDownloadOperation ao = listNode.Value;
             if (ao != null)
             {
                 ao.RequestStop();

@@ -333,7 +333,7 @@ public class AssetUpdateOperation : AssetLoadOperation
 
 	protected void CompareAssetVersion()
 	{
-		AssetVersionList localVersionListRemote = null;
+		AssetVersionList localVersionList = null;
 
 		try
 		{
@@ -369,11 +369,11 @@ public class AssetUpdateOperation : AssetLoadOperation
 
 		try
 		{
-			localVersionListRemote = JsonUtility.FromJson<AssetVersionList>(m_LoadLocalAssetVersionOp.WWW.text);
+			localVersionList = JsonUtility.FromJson<AssetVersionList>(m_LoadLocalAssetVersionOp.WWW.text);
 		}
 		catch (ArgumentException)
 		{
-			localVersionListRemote = null;
+			localVersionList = null;
 		}
 
 		try
@@ -385,7 +385,7 @@ public class AssetUpdateOperation : AssetLoadOperation
 			m_FileListDownloaded = null;
 		}
 		
-		ExtractDiff(localVersionListRemote, m_FileListRemote, m_FileListDownloaded);
+		ExtractDiff(localVersionList, m_FileListRemote, m_FileListDownloaded);
 	}
 
 	// Step 4 : extract diff between file lists on client and server.

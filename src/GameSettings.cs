@@ -24,8 +24,8 @@ public static class GameSettings
     public static string GetMiTime()
     {
         DateTime dt1970 = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
-        long DateTimeToInt = (long)(DateTime.Now - dt1970).TotalSeconds;
-        return DateTimeToInt + string.Empty + DateTime.Now.Millisecond.ToString("000");
+        long secondsSince1970 = (long)(DateTime.Now - dt1970).TotalSeconds;
+        return secondsSince1970 + string.Empty + DateTime.Now.Millisecond.ToString("000");
     }
 
     public static string DataPathV2

@@ -110,17 +110,17 @@ public class Settings : Zenlarel.Module
 	{
 		get
 		{
-			string value;
+			string platformKey;
 			if (GameMain.Instance.tvVersion)
 			{
-				value = "Tv";
+				platformKey = "Tv";
 			}
 			else
 			{
-				value = GameSettings.GetOS(Application.platform);
+				platformKey = GameSettings.GetOS(Application.platform);
 			}
             JObject resourceTable = jsonObject.Value<JObject>("resourceUrl");
-            JToken valueToken = resourceTable.GetValue(value);
+            JToken valueToken = resourceTable.GetValue(platformKey);
 			string baseUrl = valueToken.Value<string>();
 			// The key is "Tv" on TV builds and the OS name otherwise. A base of "B/" and
 			// appVersion "1.2" give "B/1.2/". Only the version gets a trailing slash, so the base

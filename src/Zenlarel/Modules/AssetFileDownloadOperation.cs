@@ -18,11 +18,11 @@ namespace Zenlarel.Modules
             )
         {
             AssetFileItem = fileItem;
-            string downloadurl = this.checkurl(fileItem);
+            string downloadurl = this.GetBaseUrl(fileItem);
             m_DownloadUrl = downloadurl + fileItem.name;
         }
         public AssetFileItem AssetFileItem { get; set; }
-        private string checkurl(AssetFileItem fileItem)
+        private string GetBaseUrl(AssetFileItem fileItem)
         {
             // Video files come from videoUrl, everything else from resourceUrl. group_ must not be
             // null.

@@ -171,16 +171,16 @@ namespace Zenlarel.Modules
             // 获取数据库旧的版本号
             foreach (JProperty jDatabase in m_JsonRoot.Properties())
             {
-                int newVersion = -1;
+                int oldVersion = -1;
 
                 // 这个数据库用于存储内部的信息等等，不允许修改结构
                 if (jDatabase.Name.CompareTo("zenlarel") == 0)
                 {
-                    newVersion = PlayerPrefs.GetInt("DatabaseVersion", -1);
+                    oldVersion = PlayerPrefs.GetInt("DatabaseVersion", -1);
                 }
                 else
                 {
-                    newVersion = PlayerPrefs.GetInt("DatabaseVersion_" + jDatabase.Name, -1);
+                    oldVersion = PlayerPrefs.GetInt("DatabaseVersion_" + jDatabase.Name, -1);
                 }
 
                 string dbFilePath = m_DatabasePath + jDatabase.Name + ".db";
@@ -188,13 +188,13 @@ namespace Zenlarel.Modules
                 // rebuilt from its first script.
                 if (!File.Exists(dbFilePath))
                 {
-                    newVersion = -1;
+                    oldVersion = -1;
                 }
 
                 // If a name appears twice, the first entry wins.
                 if(!m_OldDatabaseVersions.ContainsKey(jDatabase.Name))
                 {
-                    m_OldDatabaseVersions.Add(jDatabase.Name, newVersion);
+                    m_OldDatabaseVersions.Add(jDatabase.Name, oldVersion);
                 }
             }
 

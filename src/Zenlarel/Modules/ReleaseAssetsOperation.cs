@@ -49,10 +49,10 @@ namespace Zenlarel.Modules
 
         protected List<string> m_SearchPaths = new List<string>();
 
-        public ReleaseAssetsOperation(string Mname, string MVname, string modulename)
+        public ReleaseAssetsOperation(string manifestFileName, string manifestFileVersionName, string modulename)
         {
-            m_ManifestFileName = Mname;
-            m_ManifestFileVersionName = MVname;
+            m_ManifestFileName = manifestFileName;
+            m_ManifestFileVersionName = manifestFileVersionName;
             this.modulename = modulename;
             m_State = State.Init;
         }
@@ -248,11 +248,11 @@ namespace Zenlarel.Modules
             }
 
             //裁剪视频
-            string _startDwon = "video/" + modulename.ToLower();
+            string _videoFolder = "video/" + modulename.ToLower();
             for (int i = 0; i < m_SearchPaths.Count; ++i)
             {
 
-                _filePath = string.Format("{0}{1}", m_SearchPaths[i], _startDwon);
+                _filePath = string.Format("{0}{1}", m_SearchPaths[i], _videoFolder);
 
                 if (System.IO.Directory.Exists(_filePath))
                 {

@@ -433,36 +433,36 @@ namespace Zenlarel.Old
 
         private string _WrapUrl(string uri)
         {
-            string url = SettingManager.Instance.i_apiUrl;
+            string baseUrl = SettingManager.Instance.i_apiUrl;
             if (uri.StartsWith("https://") || uri.StartsWith("http://"))   // Absolute
             {
                 // Ignore
             }
-            else if (url.EndsWith("/") && uri.StartsWith("/"))
+            else if (baseUrl.EndsWith("/") && uri.StartsWith("/"))
             {
-                uri = url + uri.Substring(1);
+                uri = baseUrl + uri.Substring(1);
             }
             else
             {
-                uri = url + uri;
+                uri = baseUrl + uri;
             }
             return uri;
         }
 
         private string _WrapUrlV2(string uri)
         {
-            string url = SettingManager.Instance.i3_apiUrl;
+            string baseUrl = SettingManager.Instance.i3_apiUrl;
             if (uri.StartsWith("https://") || uri.StartsWith("http://"))   // Absolute
             {
                 // Ignore
             }
-            else if (url.EndsWith("/") && uri.StartsWith("/"))
+            else if (baseUrl.EndsWith("/") && uri.StartsWith("/"))
             {
-                uri = url + uri.Substring(1);
+                uri = baseUrl + uri.Substring(1);
             }
             else
             {
-                uri = url + uri;
+                uri = baseUrl + uri;
             }
             return uri;
         }
